@@ -18,7 +18,7 @@ namespace Dorleria.NetExam.Infrastructure.EF.Shared
     internal class DbSetWrapper<TEntity, TKey> : IDbSet<TEntity, TKey>, IDbSetWrapper
         where TEntity : class, IEntity<TKey>
     {
-        private DbSet<TEntity> m_dbSet;
+        private IDbSet<TEntity> m_dbSet;
 
         public DbSetWrapper(DbSet<TEntity> dbSet)
         {

@@ -1,3 +1,5 @@
+using System;
+
 namespace Dorleria.NetExam.Infrastructure.EF.Shared.Common
 {
     /// <summary>
@@ -6,5 +8,12 @@ namespace Dorleria.NetExam.Infrastructure.EF.Shared.Common
     public interface IEntity<out TKey>
     {
         TKey Id { get; }
+    }
+
+    /// <summary>
+    /// An entity keyed by a Guid, as all but the version and student category tables are.
+    /// </summary>
+    public interface IEntity : IEntity<Guid>
+    {
     }
 }

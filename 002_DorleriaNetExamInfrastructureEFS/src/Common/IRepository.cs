@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -34,5 +35,10 @@ namespace Dorleria.NetExam.Infrastructure.EF.Shared.Common
         
         IUnitOfWork UnitOfWork { get; }
         IDatabase Database { get; }
+    }
+
+    public interface IRepository<TEntity> : IRepository<TEntity, Guid>
+        where TEntity : IEntity
+    {
     }
 }

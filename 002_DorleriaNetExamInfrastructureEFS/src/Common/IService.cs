@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -31,5 +32,23 @@ namespace Dorleria.NetExam.Infrastructure.EF.Shared.Common
         void DeleteAll(IEnumerable<TEntity> entities, bool saveAutomatically = true);
 
         bool Exists(TKey id);
+    }
+
+    /// <summary>
+    /// Marker of every service, whatever its entity.
+    /// </summary>
+    public interface IService
+    {
+    }
+
+    public interface IService<out TRepository, TEntity> : IService<TRepository, TEntity, Guid>
+        where TRepository : IRepository<TEntity>
+        where TEntity : class, IEntity
+    {
+    }
+
+    public interface IService<TEntity> : IService<IRepository<TEntity>, TEntity>
+        where TEntity : class, IEntity
+    {
     }
 }

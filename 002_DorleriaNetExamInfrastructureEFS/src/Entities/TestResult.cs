@@ -7,7 +7,7 @@ using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
 /// <summary>
 /// Результат тестирования
 /// </summary>
-public class TestResult : IEntity<Guid>
+public class TestResult : IEntity, IEntity<Guid>
 {
     /// <summary>
     /// TicketId is nullable, so a result can be stored without a ticket, and Ticket is then null.

@@ -8,7 +8,7 @@ using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
 /// <summary>
 /// Экзаменационный билет
 /// </summary>
-public sealed class Ticket : IEntity<Guid>
+public sealed class Ticket : IEntity, IEntity<Guid>
 {
     public Guid Id { get; set; }
     public string Name { get; set; }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
 
-public class TicketCategory : IEntity<Guid>
+public class TicketCategory : IEntity, IEntity<Guid>
 {
     public Guid Id { get; set; }
     public string Name { get; set; }
