@@ -1,0 +1,6 @@
+namespace Dorleria.NetExam.Infrastructure.LiteDB.Services.Secret;
+
+public interface ISecretService
+{
+    Secrets RevealSecrets();
+}

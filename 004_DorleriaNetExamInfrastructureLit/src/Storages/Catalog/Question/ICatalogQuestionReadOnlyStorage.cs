@@ -1,0 +1,5 @@
+namespace Dorleria.NetExam.Infrastructure.LiteDB.Storages.Catalog.Question;
+
+public interface ICatalogQuestionReadOnlyStorage : ICatalogReadOnlyStorage<NetExamCDB.SharedDTO.Question>
+{
+}
