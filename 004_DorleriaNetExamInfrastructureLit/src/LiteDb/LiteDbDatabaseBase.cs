@@ -16,12 +16,22 @@ public abstract class LiteDbDatabaseBase : ILiteDbDatabase
     private static readonly ILogger s_logger = LogManager.GetCurrentClassLogger();
 
     private readonly ISecretService m_secretService;
+    private readonly string m_databaseFilePath;
     private readonly Lazy<ILiteDatabase> m_database;
     private bool m_disposed;
 
     protected LiteDbDatabaseBase(ISecretService secretService)
+        : this(secretService, Path.Combine(KnownConfiguration.s_applicationDataRootFolderPath, CommonConfiguration.DatabaseName))
+    {
+    }
+
+    /// <summary>
+    /// Opens the database file at the given path instead of the machine-wide catalog.
+    /// </summary>
+    protected LiteDbDatabaseBase(ISecretService secretService, string databaseFilePath)
     {
         m_secretService = secretService;
+        m_databaseFilePath = databaseFilePath;
         m_database = new Lazy<ILiteDatabase>(CreateConfiguredLiteDatabase);
 
         // Runs on every construction, before the lazy connection is ever opened, so the file is
@@ -131,13 +141,11 @@ public abstract class LiteDbDatabaseBase : ILiteDbDatabase
     /// </summary>
     private ConnectionString CreateConnectionString()
     {
-        var databaseFilePath = Path.Combine(KnownConfiguration.s_applicationDataRootFolderPath, CommonConfiguration.DatabaseName);
-
         var secrets = m_secretService.RevealSecrets();
         var databasePassword = GetPassword(secrets);
 
         return new ConnectionString(
-            $"filename={databaseFilePath};Password={databasePassword};journal=true;Connection=shared");
+            $"filename={m_databaseFilePath};Password={databasePassword};journal=true;Connection=shared");
     }
 
     /// <summary>
