@@ -30,6 +30,14 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
         private bool _isDisposed;
         private readonly IDelayedNotificationService _notificationService;
 
+        /// <summary>
+        /// The fixed ids of the ticket categories that every user database shares; _4 moves older
+        /// categories of the same names onto them.
+        /// </summary>
+        private static readonly Guid dopog = new Guid("cd86b464-f830-4c0b-9c92-4d3b06fb8b55");
+        private static readonly Guid abCategory = new Guid("464c1747-2bef-4eb9-a37c-039f767e31a1");
+        private static readonly Guid cdCategory = new Guid("a259a7be-c234-4734-a40a-55ccf682fb76");
+
         private void UpdateCategory(DbTransaction transaction, Guid id, string name, string description, int ordinal)
         {
             SqlNonQuery("UPDATE TicketCategories SET description = {0} WHERE id = {1}",
@@ -178,6 +186,11 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
             {
                 SqlNonQuery("DELETE FROM TicketCategories WHERE id IN ({0})", transaction, otherCategories.Select(x => x.SourceId));
             }
+        }
+
+        private void _5(DbTransaction transaction)
+        {
+            UpdateImageMapping(transaction);
         }
 
         [DebuggerStepThrough]
@@ -363,10 +376,10 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
 
         private void SetDbVersion(int version)
         {
-            // Each change appends a new row, with Id always 0. Readers take the row with the
-            // latest UpdateTime. The current content version is carried into the new row.
-            SqlNonQuery("INSERT INTO DBVERSION (Id, DbVersion, ContentVersion, UpdateTime) VALUES ({0}, {1}, {2}, {3})",
-                        0, version, CurrentContentVersion, DateTime.Now);
+            // Each change appends a new row, whose Id the database numbers. Readers take the row
+            // with the latest UpdateTime. The current content version is carried into the new row.
+            SqlNonQuery("INSERT INTO DBVERSION (DbVersion, ContentVersion, UpdateTime) VALUES ({0}, {1}, {2})",
+                        version, CurrentContentVersion, DateTime.Now);
 
             _dbVersion = new Lazy<int>(() => version);
         }

@@ -12,16 +12,17 @@ using System.Data.Entity.Infrastructure;
 using System.Data.SqlServerCe;
 using System.Linq;
 using System.Linq.Expressions;
+using Dorleria.NetExam.Infrastructure.EF.Shared;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
+using SqlCeConnectionFactory = Dorleria.NetExam.Infrastructure.SqlCE.Sql.SqlCe.SqlCeConnectionFactory;
 using Dorleria.Toolkit;
 using Dorleria.Toolkit.Extensions;
+using Dorleria.Toolkit.Notifications;
 
 namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
 {
     public partial class DbMigration<T> : IDisposable where T:DbContext
     {
-        readonly Lazy<SqlContext> _sqlContext;
-
         private static List<DbSchemaItem> CollectColumns(EntityType entityType)
         {
             var tabName = GetEntitySetName(entityType);
@@ -103,6 +104,29 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
         void UpdateImageMapping(DbTransaction transaction)
         {
             _sqlContext.Value.BulkInsert<ImageMapping>("ImageMappings", EnumerateImages(), transaction);
+        }
+
+        /// <summary>
+        /// The image names that imports may use, each with the name the image has here. The program
+        /// holds no such list, so none is known: the bulk insert finds the ImageMappings table and
+        /// leaves it empty.
+        /// </summary>
+        private IEnumerable<ImageMapping> EnumerateImages()
+        {
+            return Enumerable.Empty<ImageMapping>();
+        }
+    }
+
+    public static class DbMigration
+    {
+        /// <summary>
+        /// The migration of the user database over a connection of its own from the factory;
+        /// disposing the migration closes that connection.
+        /// </summary>
+        public static DbMigration<Context> CreateDefault(SqlCeConnectionFactory connectionFactory, IDelayedNotificationService notificationService)
+        {
+            SqlCeConnection connection = connectionFactory.Create(ConnectionBuilder.DatabaseFile);
+            return new DbMigration<Context>(new Context(connection, true), notificationService);
         }
     }
 }

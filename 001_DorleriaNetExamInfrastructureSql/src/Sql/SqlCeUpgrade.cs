@@ -46,6 +46,15 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 			}
 		}
 
+		/// <summary>
+		/// Brings the database file to the 4.0 format in place, with the 4.0 engine.
+		/// </summary>
+		public static void EnsureVersion40(string connectionString)
+		{
+			using (var engine = FindSQlCeAssembly(connectionString, SQLCEVersion.SQLCE40))
+				engine.Upgrade();
+		}
+
 		public enum SQLCEVersion
 		{
 			Auto,

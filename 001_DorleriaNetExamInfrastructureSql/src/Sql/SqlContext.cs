@@ -50,6 +50,23 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 				StartTransaction();
 		}
 
+		/// <summary>
+		/// The form the migrations and the content update use. checkConnectionString opens the
+		/// connection here, so a wrong one fails at once rather than at the first query. readOnly
+		/// leaves the connection to its owner: it stays open when the context is disposed.
+		/// automaticRollback starts the context's transaction, and Dispose rolls back what was not
+		/// committed by then.
+		/// </summary>
+		public SqlContext(IDbConnection connection, bool checkConnectionString = true, bool readOnly = true, bool automaticRollback = false)
+		{
+			_reusableConnection = readOnly;
+			_automaticRollback = automaticRollback;
+			_connection = connection;
+			if ((checkConnectionString || automaticRollback) && connection.State != ConnectionState.Open) connection.Open();
+			if (automaticRollback)
+				StartTransaction();
+		}
+
 		#region Destructors
 
 		~SqlContext()
@@ -633,6 +650,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 
 		private bool _isDisposed;
 		private readonly bool _reusableConnection;
+		private readonly bool _automaticRollback;
 		private readonly IDbConnection _connection;
 
 
@@ -649,6 +667,8 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 		{
 			if (isDisposing)
 			{
+				if (_automaticRollback)
+					Rollback();
 				_isDisposed = true;
 
 				// Only a connection that the context owns is disposed.
@@ -736,9 +756,8 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 			var conn = _connection;
 			if (conn.State == ConnectionState.Closed) conn.Open();
 			var trans = transaction ?? Transaction;
-			// The casts require a SqlCeConnection, and a SqlCeTransaction when a transaction is
-			// given. A null transaction passes through the cast as null.
-			using (var bulkCopy = new SqlCeBulkCopy((SqlCeConnection)conn, SqlCeBulkOperationOptions.SkipFailureRows, (SqlCeTransaction)trans))
+			// The copy writes through this connection and transaction, whatever their provider.
+			using (var bulkCopy = new SqlCeBulkCopy(conn, SqlCeBulkOperationOptions.SkipFailureRows, trans))
 			{
 				bulkCopy.DestinationTableName = tableName;
 				bulkCopy.WriteToServer(entities);
