@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using Dorleria.NetExam.Infrastructure.EF.Shared;
@@ -8,6 +9,8 @@ using Dorleria.NetExam.Infrastructure.EF.Shared.Repositories;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services.Impl;
 using Dorleria.NetExam.Infrastructure.Sqlite;
+using Dorleria.Toolkit.Localization;
+using Dorleria.Toolkit.Notifications;
 using Dorleria.Toolkit.Patterns;
 using Xunit;
 
@@ -34,12 +37,64 @@ namespace Dorleria.Tests.Support
 
         public static string ConnectionString => s_connectionString.Value;
 
-        public static SQLiteConnection Open()
+        public static SQLiteConnection Open(string connectionString = null)
         {
-            var connection = new SQLiteConnection(ConnectionString);
+            var connection = new SQLiteConnection(connectionString ?? ConnectionString);
             connection.Open();
             return connection;
         }
+
+        /// <summary>
+        /// A new database file with the tables that the creator built in the test run's database and
+        /// no rows: what the program finds at a first start.
+        /// </summary>
+        public static string CreateFresh()
+        {
+            using (var data = new DataLayer())
+            {
+                data.UnitOfWork.Database.Context.Database.Initialize(false);
+            }
+
+            var connectionString = "Data Source=" + Path.Combine(Path.GetTempPath(), "dorleria-" + Guid.NewGuid().ToString("N") + ".db");
+            using (var source = Open())
+            using (var target = Open(connectionString))
+            using (var tables = new SQLiteCommand("SELECT sql FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%'", source).ExecuteReader())
+            {
+                while (tables.Read())
+                {
+                    Execute(target, tables.GetString(0));
+                }
+            }
+
+            return connectionString;
+        }
+
+        /// <summary>
+        /// Runs the statement with the values as @p0, @p1, ...; gives the first column of the first
+        /// row.
+        /// </summary>
+        public static object Execute(SQLiteConnection connection, string sql, params object[] values)
+        {
+            using (var command = new SQLiteCommand(sql, connection))
+            {
+                for (var i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+
+                return command.ExecuteScalar();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Keeps the texts of the messages pushed for the user.
+    /// </summary>
+    internal sealed class Notifications : IDelayedNotificationService
+    {
+        public List<string> Texts { get; } = new List<string>();
+
+        public void Push(LocalizableString title, LocalizableString text) => Texts.Add(text.ToString());
     }
 
     internal sealed class Factory<T> : IFactory<T>
