@@ -97,9 +97,9 @@ namespace Dorleria.Tests.Migrations
         }
 
         /// <summary>
-        /// On SQLite the update stops at its first T-SQL statement, before the bulk copy that works
-        /// only into a SQL CE connection: the user database is restored, the user told, the file
-        /// removed.
+        /// On SQLite the update stops at its first T-SQL statement (convert), before the bulk copy
+        /// that works only into a SQL CE connection: the user database is restored, the user told,
+        /// the file removed.
         /// </summary>
         [SqliteFact]
         public void ContentUpdateIsRolledBackOnSqliteAndTheUserToldAndTheFileRemoved()
@@ -108,7 +108,7 @@ namespace Dorleria.Tests.Migrations
             var category = Guid.NewGuid();
             using (var connection = Open(connectionString))
             {
-                Execute(connection, "INSERT INTO TicketCategories (id, name, ordinalNum) VALUES (@p0, 'AB', 1)", category);
+                Execute(connection, "INSERT INTO TicketCategories (id, name, ordinalNum) VALUES (@p0, 'Extra', 3)", category);
             }
 
             File.Delete(ConnectionBuilder.UpdateFileName);
@@ -118,15 +118,16 @@ namespace Dorleria.Tests.Migrations
                 Execute(update, "INSERT INTO SystemRegistry VALUES ('version', '4.2.0')");
                 // The same category under the content file's id, which the update re-keys to.
                 Execute(update, "CREATE TABLE TicketCategories (id UNIQUEIDENTIFIER, name NVARCHAR(30), ordinalNum INT)");
-                Execute(update, "INSERT INTO TicketCategories VALUES (@p0, 'AB', 1)", Guid.NewGuid());
+                Execute(update, "INSERT INTO TicketCategories VALUES (@p0, 'Extra', 3)", Guid.NewGuid());
             }
 
             var notifications = new Notifications();
             using (var unitOfWork = new UnitOfWork(connectionString))
             {
                 var versions = Start(unitOfWork, notifications);
+                versions.UpdateDatabase();
                 versions.UpdateContent();
-                Assert.Equal("00000000", versions.ContentVersion);
+                Assert.Equal("00000001", versions.ContentVersion);
             }
 
             Assert.False(ConnectionBuilder.UpdateExists);
