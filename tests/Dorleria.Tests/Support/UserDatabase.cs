@@ -32,8 +32,13 @@ namespace Dorleria.Tests.Support
         {
             SqlDatabaseConnectionFactory.CurrentFactory = new SqliteDatabaseConnectionFactory();
             SqlDatabaseCreator.CurrentCreator = new SqliteDatabaseCreatorWrapper();
-            return "Data Source=" + Path.Combine(Path.GetTempPath(), "dorleria-" + Guid.NewGuid().ToString("N") + ".db");
+            return NewConnectionString();
         });
+
+        private static string NewConnectionString()
+        {
+            return "Data Source=" + Path.Combine(Path.GetTempPath(), "dorleria-" + Guid.NewGuid().ToString("N") + ".db");
+        }
 
         public static string ConnectionString => s_connectionString.Value;
 
@@ -55,7 +60,7 @@ namespace Dorleria.Tests.Support
                 data.UnitOfWork.Database.Context.Database.Initialize(false);
             }
 
-            var connectionString = "Data Source=" + Path.Combine(Path.GetTempPath(), "dorleria-" + Guid.NewGuid().ToString("N") + ".db");
+            var connectionString = NewConnectionString();
             using (var source = Open())
             using (var target = Open(connectionString))
             using (var tables = new SQLiteCommand("SELECT sql FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%'", source).ExecuteReader())
