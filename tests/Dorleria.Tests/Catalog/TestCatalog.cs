@@ -34,9 +34,10 @@ namespace Dorleria.Tests.Catalog
 
     /// <summary>
     /// A small catalog file laid out as GibddCatalogizer reads it: root group, a transport group,
-    /// one category pack with a ticket group (tickets 1, 2) and two themes, questions (Q1 also in
-    /// a replaced version), one picture with its large and preview files. Theme 1 also holds Q4,
-    /// which no ticket of the pack holds.
+    /// one category pack with a ticket group (tickets 1, 2) and two themes, also under the theme
+    /// root group, questions (Q1 with three answers, the second right, and also in a replaced
+    /// version), one picture with its large and preview files. Theme 1 also holds Q4, which no
+    /// ticket of the pack holds.
     /// </summary>
     internal sealed class TestCatalog : IDisposable
     {
@@ -50,7 +51,7 @@ namespace Dorleria.Tests.Catalog
         public readonly LeafGroup Ticket2 = Versioned(new LeafGroup { Name = "2" });
         public readonly LeafGroup Theme1 = Versioned(new LeafGroup { Name = "1. Общие положения" });
         public readonly LeafGroup Theme2 = Versioned(new LeafGroup { Name = "2. Дорожные знаки" });
-        public readonly Question Q1 = Versioned(new Question { Text = "Q1" });
+        public readonly Question Q1 = Versioned(new Question { Text = "Q1", Answers = new List<string> { "a", "b", "c" }, CorrectAnswer = 2 });
         public readonly Question Q1Replaced = Versioned(new Question { Text = "Q1 old" });
         public readonly Question Q2 = Versioned(new Question { Text = "Q2" });
         public readonly Question Q3 = Versioned(new Question { Text = "Q3" });
@@ -74,9 +75,10 @@ namespace Dorleria.Tests.Catalog
             Pack.ChildLeafGroups = new List<Guid> { Theme1.StableId, Theme2.StableId };
             var transport = Versioned(new Group { Name = "Категории", ChildGroups = new List<Guid> { Pack.StableId } });
             var root = Versioned(new Group { Name = "Теоретический экзамен в ГИБДД. Сетевая версия.", ChildGroups = new List<Guid> { transport.StableId } });
+            var themes = Versioned(new Group { Name = "Темы", ChildLeafGroups = Pack.ChildLeafGroups });
 
             using var db = new LiteDatabase($"filename={FilePath};password={password ?? Password}");
-            Insert(db, root, transport, Pack, ticketGroup);
+            Insert(db, root, transport, Pack, ticketGroup, themes);
             Insert(db, Ticket1, Ticket2, Theme1, Theme2);
             Insert(db, Q1Replaced, Q1, Q2, Q3, Q4);
             Insert(db, Picture);

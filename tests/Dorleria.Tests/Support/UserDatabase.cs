@@ -4,14 +4,12 @@ using System.Data.SQLite;
 using System.IO;
 using Dorleria.NetExam.Infrastructure.EF.Shared;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
-using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
-using Dorleria.NetExam.Infrastructure.EF.Shared.Repositories;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
-using Dorleria.NetExam.Infrastructure.EF.Shared.Services.Impl;
 using Dorleria.NetExam.Infrastructure.Sqlite;
 using Dorleria.Toolkit.Localization;
 using Dorleria.Toolkit.Notifications;
-using Dorleria.Toolkit.Patterns;
+using Dorleria.NetExam.Infrastructure.LiteDB.LiteDb;
+using Unity;
 using Xunit;
 
 namespace Dorleria.Tests.Support
@@ -102,54 +100,35 @@ namespace Dorleria.Tests.Support
         public void Push(LocalizableString title, LocalizableString text) => Texts.Add(text.ToString());
     }
 
-    internal sealed class Factory<T> : IFactory<T>
-    {
-        private readonly Func<T> m_create;
-
-        public Factory(Func<T> create)
-        {
-            m_create = create;
-        }
-
-        public T Create() => m_create();
-    }
-
     /// <summary>
-    /// Repositories and services over one unit of work from the SQLite factory, joined as the
-    /// program's container joins them.
+    /// The services over the unit of work of the test run's database, resolved as the program
+    /// resolves them.
     /// </summary>
     internal sealed class DataLayer : IDisposable
     {
-        public DataLayer()
+        public DataLayer(ILiteDbDatabase catalog = null)
         {
-            UnitOfWork = new SqliteUnitOfWorkFactory(UserDatabase.ConnectionString).Create();
-            var uow = UnitOfWork;
-            Answers = new AnswerService(new AnswerRepository(uow), uow);
-            Instructors = new InstructorService(new InstructorRepository(uow), uow);
-            Links = new InstructorsToGroupsLinkService(new InstructorsToGroupsLinkRepository(uow), uow);
-            Categories = new TicketCategoryService(new TicketCategoryRepository(uow), uow);
-            Images = new ImagesService(new ImageRepository(uow), new ImageMappingRepository(uow), uow);
-            Tickets = new TicketService(new TicketRepository(uow), uow,
-                new Factory<ITestResultService>(() => Results), new Factory<IQuestionService>(() => Questions));
-            Questions = new QuestionService(new QuestionRepository(uow), uow,
-                new Factory<IAnswerService>(() => Answers), new Factory<ITestResultService>(() => Results));
-            Results = new TestResultService(new TestResultRepository(uow), uow, Questions, Tickets);
-            Students = new StudentService(new StudentRepository(uow), uow, Results);
-            Groups = new GroupService(new GroupRepository(uow), uow, Students, Instructors, Links);
+            Container = Composition.Create(UserDatabase.ConnectionString, catalog);
+            UnitOfWork = Container.Resolve<IUnitOfWork>();
         }
 
+        public IUnityContainer Container { get; }
         public IUnitOfWork UnitOfWork { get; }
-        public AnswerService Answers { get; }
-        public InstructorService Instructors { get; }
-        public InstructorsToGroupsLinkService Links { get; }
-        public TicketCategoryService Categories { get; }
-        public ImagesService Images { get; }
-        public TicketService Tickets { get; }
-        public QuestionService Questions { get; }
-        public TestResultService Results { get; }
-        public StudentService Students { get; }
-        public GroupService Groups { get; }
+        public IAnswerService Answers => Container.Resolve<IAnswerService>();
+        public IInstructorService Instructors => Container.Resolve<IInstructorService>();
+        public IInstructorsToGroupsLinkService Links => Container.Resolve<IInstructorsToGroupsLinkService>();
+        public ITicketCategoryService Categories => Container.Resolve<ITicketCategoryService>();
+        public IImagesService Images => Container.Resolve<IImagesService>();
+        public ITicketService Tickets => Container.Resolve<ITicketService>();
+        public IQuestionService Questions => Container.Resolve<IQuestionService>();
+        public ITestResultService Results => Container.Resolve<ITestResultService>();
+        public IStudentService Students => Container.Resolve<IStudentService>();
+        public IGroupService Groups => Container.Resolve<IGroupService>();
 
-        public void Dispose() => UnitOfWork.Dispose();
+        public void Dispose()
+        {
+            UnitOfWork.Dispose();
+            Container.Dispose();
+        }
     }
 }

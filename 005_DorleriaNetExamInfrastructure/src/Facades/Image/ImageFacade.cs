@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using AutoMapper;
+using Dorleria.NetExam.Infrastructure.Common.Data;
 using Dorleria.NetExam.Infrastructure.Common.Enums;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Extensions;
@@ -24,14 +26,16 @@ namespace Dorleria.NetExam.Infrastructure.Facades.Image
         private readonly IImagesService m_userImagesService;
         private readonly ICatalogizer m_catalogizer;
         private readonly IQuestionCategoryService m_questionCategoryService;
+        private readonly IMapper m_mapper;
 
         public ImageFacade(IImageService liteDbImageService, IImagesService userImagesService, ICatalogizer catalogizer,
-            IQuestionCategoryService questionCategoryService)
+            IQuestionCategoryService questionCategoryService, IMapper mapper)
         {
             m_liteDbImageService = liteDbImageService;
             m_userImagesService = userImagesService;
             m_catalogizer = catalogizer;
             m_questionCategoryService = questionCategoryService;
+            m_mapper = mapper;
         }
 
         public async Task<byte[]> GetImageAsync(Guid id, EImageType imageType)
@@ -111,6 +115,14 @@ namespace Dorleria.NetExam.Infrastructure.Facades.Image
 
             s_logger.Warn("не найдены пользовательские картинки в теме " + themeName);
             return Array.Empty<Guid>();
+        }
+
+        /// <summary>
+        /// The themes of the catalog, under which the library files its images.
+        /// </summary>
+        public async Task<List<Theme>> GetImageThemeListAsync()
+        {
+            return m_mapper.Map<List<Theme>>(await m_catalogizer.GetThemeListAsync());
         }
     }
 }

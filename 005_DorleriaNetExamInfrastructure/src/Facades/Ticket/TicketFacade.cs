@@ -10,8 +10,8 @@ using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer;
 namespace Dorleria.NetExam.Infrastructure.Facades.Ticket
 {
     /// <summary>
-    /// Lists tickets of a category pack and their questions; reads only from the catalogue, the
-    /// ticket service is held but not called here.
+    /// Lists the official tickets of a category pack from the catalogue, and an instructor's own
+    /// tickets from the user database.
     /// </summary>
     public class TicketFacade: ITicketFacade
     {
@@ -28,10 +28,35 @@ namespace Dorleria.NetExam.Infrastructure.Facades.Ticket
 
         public async Task<IEnumerable<Common.Data.Ticket>> GetTicketListAsync(Guid transportCategoryPackId)
         {
-            var themeIdList = await m_catalogizer.GetThemeIdListByPackIdAsync(transportCategoryPackId);
+            var themeIdList = await m_catalogizer.GetTicketListAsync(transportCategoryPackId);
             // Each ticket gets its zero-based position in the catalogue list as OriginalNum, so
-            // three themes become tickets 0, 1 and 2.
+            // three tickets become tickets 0, 1 and 2.
             return themeIdList.Select((leafGroup, i) => m_mapper.Map<Common.Data.Ticket>(leafGroup) with {OriginalNum = i}).ToList();
+        }
+
+        /// <summary>
+        /// The instructor's own tickets that are neither archived nor read-only, marked custom.
+        /// </summary>
+        public Task<IEnumerable<Common.Data.Ticket>> GetUserTicketListAsync(Guid instructorId)
+        {
+            return Task.FromResult(MapUserTickets(m_ticketService.SelectByInstructorId(instructorId)
+                .Where(ticket => !ticket.IsArchive && !ticket.IsReadOnly)));
+        }
+
+        /// <summary>
+        /// As above, of one category pack; an empty name, passed where only one pack exists, takes
+        /// them all.
+        /// </summary>
+        public Task<IEnumerable<Common.Data.Ticket>> GetUserTicketListAsync(string categoryName, Guid instructorId)
+        {
+            return string.IsNullOrEmpty(categoryName)
+                ? GetUserTicketListAsync(instructorId)
+                : Task.FromResult(MapUserTickets(m_ticketService.SelectByInstructorIdAndCategoryName(instructorId, categoryName)));
+        }
+
+        private IEnumerable<Common.Data.Ticket> MapUserTickets(IEnumerable<EF.Shared.Entities.Ticket> tickets)
+        {
+            return tickets.Select(ticket => m_mapper.Map<Common.Data.Ticket>(ticket)).ToList();
         }
 
     }
