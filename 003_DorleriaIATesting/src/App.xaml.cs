@@ -3,7 +3,6 @@ using Dorleria.IA_Testing.Database;
 using Dorleria.IA_Testing.Modal_Windows;
 using Dorleria.IA_Testing.Notifications.Delayed;
 using Dorleria.IA_Testing.Protection;
-using Dorleria.IA_Testing.Properties;
 using Dorleria.IA_Testing.Tickets_processing.ExportImport;
 using Dorleria.NetExam.Common;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
@@ -18,7 +17,7 @@ using Dorleria.Toolkit.Win32;
 using Dorleria.Toolkit.WPF;
 using Dorleria.Toolkit.WPF.Extensions;
 using Dorleria.Toolkit.WPF.Localization;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -141,11 +140,11 @@ namespace Dorleria.IA_Testing
         /// </summary>
         private static void RegisterProtection(UnityContainer container)
         {
-            container.RegisterSingleton<Dorleria.Protection.Core.Services.FeatureResolver.IFeatureResolver<uint>, Protection.IATestingFeatureResolver>();
-            container.RegisterSingleton<Dorleria.Protection.Core.Wrappers.IProtectionWrapper<uint, uint>, GuardantProtectionWrapper>();
+            container.RegisterEagerSingleton<Dorleria.Protection.Core.Services.FeatureResolver.IFeatureResolver<uint>, Protection.IATestingFeatureResolver>();
+            container.RegisterEagerSingleton<Dorleria.Protection.Core.Wrappers.IProtectionWrapper<uint, uint>, GuardantProtectionWrapper>();
             container.RegisterInstance<ISecurityChecker>(new GuardantWindowSecurityChecker());
-            container.RegisterSingleton<IProtectionService<uint, uint>, ProtectionService<uint, uint>>();
-            container.RegisterSingleton<Protection.IProtectionService, Protection.ProtectionService>();
+            container.RegisterEagerSingleton<IProtectionService<uint, uint>, ProtectionService<uint, uint>>();
+            container.RegisterEagerSingleton<Protection.IProtectionService, Protection.ProtectionService>();
 
             container.Resolve<ISecurityChecker>().ActivateSecurityCheck();
         }
@@ -166,7 +165,7 @@ namespace Dorleria.IA_Testing
                 .RegisterInstance<IDelayedNotificationService>(NotificationService<MessageBoxDelayedProvider>.Default);
             // Injects the container into the static ObjectFactory so code outside the container
             // can resolve services.
-            container.BuildUp(typeof(ObjectFactory));
+            container.BuildUpStatic(typeof(ObjectFactory));
             container.RegisterSelfAsIoC();
 
             IIoCRegistrator registrator = container.AsRegistrator();
@@ -186,8 +185,8 @@ namespace Dorleria.IA_Testing
             }
 
             container
-                .RegisterSingleton<Replication>()
-                .RegisterSingleton<CategoryMapper>();
+                .RegisterEagerSingleton<Replication>()
+                .RegisterEagerSingleton<CategoryMapper>();
             return container;
         }
 

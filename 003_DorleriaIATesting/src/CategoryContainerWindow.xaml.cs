@@ -66,7 +66,7 @@ namespace Dorleria.IA_Testing
                     }
                 }
             }
-            catch(Exception ex) { NLoggerWrapper.Log(ex); }
+            catch(Exception ex) { NLoggerWrapper.Exception(ex); }
         }
     }
 }

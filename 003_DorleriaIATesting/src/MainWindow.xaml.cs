@@ -28,11 +28,14 @@ using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer;
 using Dorleria.Toolkit;
 using Dorleria.Toolkit.Extensions;
 using Dorleria.Toolkit.Localization;
+using Dorleria.Toolkit.MVVM;
 using Dorleria.Toolkit.WPF;
 using Dorleria.Toolkit.WPF.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Button = System.Windows.Controls.Button;
 using SettingsForm = Dorleria.IA_Testing.Modal_Windows.SettingsForm;
+using Question = Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Question;
+using Ticket = Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Ticket;
 
 namespace Dorleria.IA_Testing
 {

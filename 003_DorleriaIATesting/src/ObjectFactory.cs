@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using Dorleria.Toolkit.WPF.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Dorleria.IA_Testing
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using Dorleria.IA_Testing.Input;
 using Dorleria.IA_Testing.Lesson_processing;
 using Dorleria.IA_Testing.Lesson_processing.Controls.Testing;
-using Dorleria.IA_Testing.Users;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Group = Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Group;
 
@@ -91,7 +90,7 @@ namespace Dorleria.IA_Testing
         /// </summary>
         internal LessonTestingControlBase LessonControl
         {
-            get { return InputTypeService.Instance.CurrentInputType != EInputDevice.Keyboard ? rcLessonTesting : (LessonTestingControlBase)keyboardLessonTesting; }
+            get { return InputTypeService.Instance.CurrentInputType != EInputType.Keyboard ? rcLessonTesting : (LessonTestingControlBase)keyboardLessonTesting; }
         }
 
         internal Modal_Windows.RCRegistrator Registrator
@@ -143,7 +142,7 @@ namespace Dorleria.IA_Testing
         {
             registratorControl.Visibility = Visibility.Hidden;
 
-            if (InputTypeService.Instance.CurrentInputType == EInputDevice.Keyboard)
+            if (InputTypeService.Instance.CurrentInputType == EInputType.Keyboard)
             {
                 keyboardLessonTesting.Visibility = Visibility.Visible;
             }

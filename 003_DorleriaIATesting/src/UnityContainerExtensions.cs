@@ -5,7 +5,8 @@ using System.Windows;
 using Dorleria.NetExam.Infrastructure.IoC;
 using Dorleria.Toolkit.Extensions;
 using Dorleria.Toolkit.WPF.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 namespace Dorleria.IA_Testing
 {
@@ -51,7 +52,7 @@ namespace Dorleria.IA_Testing
         /// Resolves one instance now and registers it, so later resolves of TType return that same
         /// object.
         /// </summary>
-        public static IUnityContainer RegisterSingleton<TType>(this IUnityContainer container)
+        public static IUnityContainer RegisterEagerSingleton<TType>(this IUnityContainer container)
             where TType : class
         {
             TType instance = container.Resolve<TType>();
@@ -61,7 +62,7 @@ namespace Dorleria.IA_Testing
         /// <summary>
         /// Same as above, but the instance is registered under the contract type.
         /// </summary>
-        public static IUnityContainer RegisterSingleton<TContract, TType>(this IUnityContainer container)
+        public static IUnityContainer RegisterEagerSingleton<TContract, TType>(this IUnityContainer container)
             where TType : class, TContract
         {
             var instance = container.Resolve<TType>();
@@ -72,7 +73,7 @@ namespace Dorleria.IA_Testing
         /// Fills public static writable properties marked [Dependency] on a static class; a static
         /// class is abstract and sealed in reflection, so any other type throws.
         /// </summary>
-        public static void BuildUp(this IUnityContainer container, Type staticClass)
+        public static void BuildUpStatic(this IUnityContainer container, Type staticClass)
         {
             // Null container throws NullReferenceException, as an instance call on null would.
             if (container == null)
@@ -166,7 +167,7 @@ namespace Dorleria.IA_Testing
                 return this;
             }
 
-            private LifetimeManager GetLifetimeManager(EIoCLifetimeMode lifetimeMode)
+            private ITypeLifetimeManager GetLifetimeManager(EIoCLifetimeMode lifetimeMode)
             {
                 switch (lifetimeMode)
                 {

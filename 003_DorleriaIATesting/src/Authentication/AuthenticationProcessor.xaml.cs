@@ -7,10 +7,9 @@ using Dorleria.Toolkit.Extensions;
 using Dorleria.Toolkit.WPF.Extensions;
 using Dorleria.IA_Testing.Modal_Windows;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
-using Dorleria.NetExam.Infrastructure.EF.Shared.Providers;
 
 namespace Dorleria.IA_Testing.Authentication
 {

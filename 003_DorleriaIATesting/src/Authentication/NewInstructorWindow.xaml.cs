@@ -5,9 +5,8 @@ using Dorleria.IA_Testing.Modal_Windows;
 using Dorleria.Toolkit.Annotations;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Diagnostics;
-using Dorleria.IA_Testing.Context;
 
 namespace Dorleria.IA_Testing.Authentication
 {
@@ -29,7 +28,7 @@ namespace Dorleria.IA_Testing.Authentication
         {
             // Dependencies are injected before InitializeComponent so InstructorService is set
             // before any handler wired in XAML can run.
-            ServicesProvider.BuildUp(this);
+            this.BuildUp();
 
             InitializeComponent();
         }

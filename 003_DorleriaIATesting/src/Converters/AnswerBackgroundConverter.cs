@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Media;
-using Dorleria.IA_Testing.Facades.TestPassing;
 namespace Dorleria.IA_Testing.Converters
 {
     /// <summary>

@@ -11,7 +11,7 @@ namespace Dorleria.IA_Testing.Converters
         {
             // Builds the key "Category.<Name>.Hint"; returns null for anything that is not a
             // TransportCategoryPack.
-            return (value as TransportCategoryPack).Return(x => Localization.Language.Instance.Get("Category." + x.Name + ".Hint"), null);
+            return (value as TransportCategoryPack).Return(x => Language.Instance.Get("Category." + x.Name + ".Hint"), null);
         }
     }
 }

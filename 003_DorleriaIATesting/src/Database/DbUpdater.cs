@@ -1,5 +1,5 @@
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 namespace Dorleria.IA_Testing.Database
 {
     internal static class DbUpdater

@@ -1,10 +1,9 @@
 using Dorleria.IA_Testing.Modal_Windows;
-using Dorleria.NetExam.Common.Logger;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.Toolkit.Annotations;
 using Dorleria.Toolkit.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Linq;
 using System.Windows;

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Microsoft.Practices.Unity;
+using Unity;
 using Dorleria.IA_Testing.Modal_Windows;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;

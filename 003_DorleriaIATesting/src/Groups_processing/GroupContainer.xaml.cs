@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using Dorleria.IA_Testing.Modal_Windows;
 using Dorleria.IA_Testing.Reports;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Common;

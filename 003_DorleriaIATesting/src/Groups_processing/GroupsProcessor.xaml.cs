@@ -1,9 +1,8 @@
-using Dorleria.IA_Testing.Facades.TestPassing;
 using Dorleria.NetExam.Infrastructure.Collections;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.Toolkit.WPF.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

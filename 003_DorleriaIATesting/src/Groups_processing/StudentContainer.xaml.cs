@@ -1,11 +1,9 @@
 using Dorleria.IA_Testing.Modal_Windows;
-using Dorleria.IA_Testing.Startup;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
-using Dorleria.Toolkit.Helpers;
 using Dorleria.Toolkit.Localization;
 using Dorleria.Toolkit.WPF;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Reflection;
 using System.Windows;

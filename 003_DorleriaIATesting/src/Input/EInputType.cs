@@ -7,5 +7,9 @@ namespace Dorleria.IA_Testing.Input
     {
         Keyboard,
         Rc,
+        /// <summary>
+        /// No input at all; the service never reports it, so any input type counts as one.
+        /// </summary>
+        None,
     }
 }

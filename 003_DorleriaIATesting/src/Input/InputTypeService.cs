@@ -46,9 +46,10 @@ namespace Dorleria.IA_Testing.Input
 
         private static void UpdateInputTypeByRcState(ERCControllerState state)
         {
-            // Only USBConnected gives Remote. Every other controller state falls back to Keyboard.
-            Instance.SetInputType(state == ERCControllerState.USBConnected
-                                      ? EInputType.Remote
+            // Only an open receiver gives remote input. Every other controller state falls back to
+            // Keyboard.
+            Instance.SetInputType(state == ERCControllerState.Open
+                                      ? EInputType.Rc
                                       : EInputType.Keyboard);
         }
 

@@ -18,7 +18,7 @@ using System;
 using System.Linq;
 using System.Collections;
 using Dorleria.NetExam.Infrastructure.Facades.Image;
-using Microsoft.Practices.Unity;
+using Unity;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.Toolkit;
 using Dorleria.Toolkit.Localization;

@@ -1,5 +1,6 @@
 using Dorleria.NetExam.Common;
 using Dorleria.Toolkit.WPF;
+using Dorleria.Toolkit.Localization;
 using Dorleria.Toolkit.WPF.Localization;
 using System;
 using System.Windows;

@@ -34,20 +34,20 @@ namespace Dorleria.IA_Testing.Modal_Windows
         {
             RCController.Instance.OnCommand += RCController_Command;
             RCController.Instance.OnPortStateChange += Instance_OnPortStateChange;
-            Instance_OnPortStateChange(this, RCController.Instance.IsInitialized ? ERCControllerState.OK : ERCControllerState.NotInitialized);
+            Instance_OnPortStateChange(this, RCController.Instance.IsInitialized ? ERCControllerState.Open : ERCControllerState.Close);
         }
 
         /// <summary>
         /// Handlers may be raised off the UI thread, hence the Invoke. The detect button is enabled
-        /// only while the receiver is not OK.
+        /// only while the receiver is not open.
         /// </summary>
         private void Instance_OnPortStateChange(object sender, ERCControllerState state)
         {
             this.Dispatcher.Invoke(() =>
             {
-                BtnControllerInfo.Content = state == ERCControllerState.OK ? "Ресивер определен" : "Определить ресивер";
+                BtnControllerInfo.Content = state == ERCControllerState.Open ? "Ресивер определен" : "Определить ресивер";
 
-                if (state == ERCControllerState.OK)
+                if (state == ERCControllerState.Open)
                 {
                     var controllerInfo = string.IsNullOrEmpty(RCController.Instance.Port) ? "Ресивер определен" : $"Ресивер определен ({RCController.Instance.Port})";
                     receiver_txt.Text = controllerInfo;
@@ -56,7 +56,7 @@ namespace Dorleria.IA_Testing.Modal_Windows
                 {
                     receiver_txt.Text = "Ресивер не найден";
                 }
-                BtnControllerInfo.IsEnabled = state != ERCControllerState.OK;
+                BtnControllerInfo.IsEnabled = state != ERCControllerState.Open;
             });
         }
 

@@ -1,7 +1,6 @@
 using Dorleria.NetExam.Infrastructure.Common.Data;
 using Dorleria.NetExam.Infrastructure.Facades.Question;
 using Dorleria.NetExam.Infrastructure.Facades.Ticket;
-using Dorleria.NetExam.Infrastructure.LiteDB.Models;
 using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using System;
@@ -9,12 +8,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Runtime.CompilerServices;
-using Dorleria.NetExam.Infrastructure.LiteDB.Data;
-using Dorleria.NetExam.Common.Extensions;
 using AutoMapper;
-using Microsoft.Practices.Unity;
-using Dorleria.NetExam.Common.Utils.Async;
+using Unity;
 
 namespace Dorleria.IA_Testing.Modal_Windows
 {

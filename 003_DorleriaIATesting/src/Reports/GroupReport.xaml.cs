@@ -4,8 +4,8 @@ using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.Toolkit.Localization;
 using Dorleria.Toolkit.WPF.Localization;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using MigraDoc.RtfRendering;
 using System;
 using System.Collections.Generic;
@@ -18,6 +18,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using Excel = Microsoft.Office.Interop.Excel;
+using LocalizationService = Dorleria.Toolkit.WPF.Localization.LocalizationService;
 
 namespace Dorleria.IA_Testing.Reports
 {
@@ -77,7 +78,7 @@ namespace Dorleria.IA_Testing.Reports
         }
 
         public string OfficialTestsText =>
-            LocalizableString.Create("Common.OfficialTests", "Тесты по официальным билетам");
+            (string)LocalizableString.Create("Common.OfficialTests", "Тесты по официальным билетам");
 
         #endregion
 
@@ -149,7 +150,7 @@ namespace Dorleria.IA_Testing.Reports
                 // This placeholder Student exists only for the list and has no real Id. Every
                 // check against cbStudents compares SelectedIndex with 0 to tell it apart from
                 // real students.
-                studentList.Insert(0, new Student() { Name = LocalizableString.Create("GroupReport.ForAllCadets", "По всем присутствующим курсантам") });
+                studentList.Insert(0, new Student() { Name = (string)LocalizableString.Create("GroupReport.ForAllCadets", "По всем присутствующим курсантам") });
                 cbStudents.ItemsSource = studentList;
                 if (cbStudents.SelectedIndex == -1)
                     cbStudents.SelectedIndex = 0;
@@ -216,7 +217,8 @@ namespace Dorleria.IA_Testing.Reports
             excelApp.Workbooks.Add();
             Excel.Workbook workbook = excelApp.Workbooks[1];
             // Создаём рабочий лист
-            Excel.Worksheet worksheet = workbook.Sheets[1];
+            // Excel's cell ranges are indexed properties, reached late-bound.
+            dynamic worksheet = workbook.Sheets[1];
 
             // Подготовка ячеек для вывода данных
             for (int i = 1; i <= 6; i++)
@@ -364,7 +366,7 @@ namespace Dorleria.IA_Testing.Reports
                 // Отношение ширины страницы к её высоте в документе
                 document.DefaultPageSetup.PageFormat = PageFormat.A4;
                 // Outputs the orientation of the text on the page for the current section. Default is Portrait.
-                document.DefaultPageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Portrait;
+                document.DefaultPageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Portrait;
                 // Positions of the text frame.
                 document.DefaultPageSetup.TopMargin = 55;
                 document.DefaultPageSetup.BottomMargin = 55;

@@ -9,7 +9,7 @@ using Dorleria.IA_Testing.Resources.Report;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.Toolkit.Localization;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Dorleria.IA_Testing.Reports
 {

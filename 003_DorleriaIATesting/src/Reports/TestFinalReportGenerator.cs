@@ -1,8 +1,5 @@
-using Dorleria.Common;
 using Dorleria.IA_Testing.Lesson_processing.Controls;
 using Dorleria.IA_Testing.Lesson_processing.Data;
-using Dorleria.IA_Testing.Managers;
-using Dorleria.IA_Testing.Properties;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.Toolkit.Extensions;
 using Dorleria.Toolkit.WPF.Extensions;

@@ -17,7 +17,7 @@ using Dorleria.NetExam.Infrastructure.Facades.Question;
 using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer;
 using Dorleria.Toolkit;
 using Dorleria.Toolkit.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Answer = Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Answer;
 using Image = Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Image;
 using Ticket = Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Ticket;

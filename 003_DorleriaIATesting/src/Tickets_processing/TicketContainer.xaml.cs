@@ -15,7 +15,7 @@ using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer.Data;
 using Dorleria.Toolkit;
 using AutoMapper;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 using Ticket = Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Ticket;
 
 namespace Dorleria.IA_Testing.Tickets_processing

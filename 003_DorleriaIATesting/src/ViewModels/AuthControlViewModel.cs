@@ -37,7 +37,7 @@ namespace Dorleria.IA_Testing.ViewModels
             m_createUser = new LambdaCommand((o) =>
                                             {
                                                 var viewModel = o as AuthViewModel;
-                                                m_instructorService.Insert(viewModel, needToSave: true);
+                                                m_instructorService.Insert(viewModel, saveAutomatically: true);
                                                 m_authViewModels.Add(viewModel);
                                             }, (o) => o as AuthViewModel is AuthViewModel x && !Users.Contains(x));
 

@@ -9,3 +9,21 @@ namespace Dorleria.Toolkit.Annotations
     {
     }
 }
+
+namespace Dorleria.Toolkit.Annotations
+{
+    [AttributeUsage(AttributeTargets.All, Inherited = false)]
+    public sealed class PublicAPIAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Delegate)]
+    public sealed class CanBeNullAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Delegate)]
+    public sealed class NotNullAttribute : Attribute
+    {
+    }
+}

@@ -12,6 +12,11 @@ namespace Dorleria.Toolkit.Extensions
         /// </summary>
         public static string GetName<TSource, T>(this Expression<Func<TSource, T>> expression)
         {
+            return MemberName(expression);
+        }
+
+        internal static string MemberName(LambdaExpression expression)
+        {
             var body = expression.Body;
             if (body is UnaryExpression unary)
             {

@@ -34,7 +34,10 @@ namespace Dorleria.Toolkit.Localization
 
         public override string ToString()
         {
-            return m_formatArguments.Length == 0 ? m_defaultText : string.Format(m_defaultText, m_formatArguments);
+            var text = Key == null || LocalizationService.Instance == null
+                ? m_defaultText
+                : LocalizationService.Instance.GetValueOrDefault(Key, m_defaultText);
+            return m_formatArguments.Length == 0 ? text : string.Format(text, m_formatArguments);
         }
 
         public static explicit operator string(LocalizableString text)

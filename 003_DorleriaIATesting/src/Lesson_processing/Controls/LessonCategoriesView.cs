@@ -18,7 +18,7 @@ using Dorleria.Toolkit.Annotations;
 using Dorleria.Toolkit.Extensions;
 using Dorleria.Toolkit.Localization;
 using Dorleria.Toolkit.WPF.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Ticket = Dorleria.NetExam.Infrastructure.Common.Data.Ticket;
 using Question = Dorleria.NetExam.Infrastructure.Common.Data.Question;
 
@@ -61,6 +61,16 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls
             catch
             {
             }
+        }
+
+        /// <summary>
+        /// The category packs of the catalog, the first one chosen, which loads its tickets.
+        /// </summary>
+        private void LoadData()
+        {
+            CategoriesCollection = new ObservableCollection<TransportCategoryPack>(
+                Catalogizer.GetCategoryPackList().Select(pack => Mapper.Map<TransportCategoryPack>(pack)));
+            cbTicketsCategories.SelectedIndex = CategoriesCollection.Count > 0 ? 0 : -1;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)

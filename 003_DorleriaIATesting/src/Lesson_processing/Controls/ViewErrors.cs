@@ -6,7 +6,7 @@ using System.Windows;
 using Dorleria.Toolkit.WPF;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
-using Microsoft.Practices.Unity;
+using Unity;
 using Dorleria.Toolkit.Extensions;
 using Dorleria.IA_Testing.RC_Controllers;
 using ConnectionClass;

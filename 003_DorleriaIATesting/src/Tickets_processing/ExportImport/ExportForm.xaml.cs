@@ -5,7 +5,7 @@ using System.Windows;
 using Dorleria.IA_Testing.Modal_Windows;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
 {

@@ -1,9 +1,7 @@
 using Dorleria.IA_Testing.Modal_Windows;
-using Dorleria.NetExam.Common.Services;
-using Dorleria.NetExam.Domain.Entities.Core;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

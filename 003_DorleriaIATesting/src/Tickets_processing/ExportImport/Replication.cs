@@ -7,7 +7,7 @@ using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.Toolkit.Extensions;
 using Dorleria.Toolkit.Localization;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Dorleria.NetExam.Infrastructure.EF.Shared.Extensions;
 

@@ -5,7 +5,7 @@ using Dorleria.NetExam.Infrastructure.EF.Shared.Extensions;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.Toolkit.WPF;
 using Dorleria.Toolkit.WPF.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -64,10 +64,10 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
                         // removes them from the collection.
                         foreach (var answer in question.Answers.ToList())
                         {
-                            AnswerService.Delete(answer, force: true);
+                            AnswerService.Delete(answer, saveAutomatically: true);
                         }
 
-                        QuestionService.Delete(question, force: true);
+                        QuestionService.Delete(question, saveAutomatically: true);
                     }
 
                     //Перенумировка

@@ -17,7 +17,7 @@ using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer;
 using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer.Data;
 using Dorleria.Toolkit.Extensions;
 using Image = Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Image;
-using Unity = Microsoft.Practices.Unity.DependencyAttribute;
+using UnityAttribute = Unity.DependencyAttribute;
 
 namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 {

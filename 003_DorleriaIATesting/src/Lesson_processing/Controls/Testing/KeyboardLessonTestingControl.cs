@@ -1,12 +1,11 @@
 using Dorleria.IA_Testing.Lesson_processing.Data;
 using Dorleria.IA_Testing.Lesson_processing.Services;
 using Dorleria.IA_Testing.Modal_Windows;
-using Dorleria.NetExam.Common.Logger;
 using Dorleria.NetExam.Infrastructure.Common.Data;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using Dorleria.Toolkit.Annotations;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

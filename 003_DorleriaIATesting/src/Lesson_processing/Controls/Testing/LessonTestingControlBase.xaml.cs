@@ -16,7 +16,7 @@ using Dorleria.NetExam.Infrastructure.Facades.Question;
 using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer;
 using Dorleria.Toolkit.Annotations;
 using Dorleria.Toolkit.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using Application = System.Windows.Application;
 using Image = Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Image;
@@ -480,6 +480,20 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
 			stepReport.Visibility = Visibility.Collapsed;
 		}
 
+		/// <summary>
+		/// The report of the session: a row for each attempt of each participant, a column for each
+		/// question. Its start time is the TestDt the results are saved under.
+		/// </summary>
+		protected ReportBase GenerateFinalReportGrid()
+		{
+			return new TestFinalReportGenerator(CurrentTicket.Name, CurrentTicket.TicketCategory?.Name, CurrentTicket,
+				Mapper.Map<List<Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Question>>(m_questionsList), PersonsList, m_questionAnswersSet)
+			{
+				DtStart = m_startLesson,
+				Group = CurrentGroup
+			};
+		}
+
 		private void ShowFinalReport()
 		{
 			var reportWindow = new ReportWindow {
@@ -600,7 +614,7 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
 					}
 					var question = Mapper.Map<Dorleria.NetExam.Infrastructure.EF.Shared.Entities.Question>(facadeQuestion);
 					foreach (var answer in question.Answers) {
-						AnswerService.Insert(answer, detectChanges:false);
+						AnswerService.Insert(answer, saveAutomatically: false);
 					}
 
 					if (question.ImageId.HasValue) {
@@ -614,18 +628,18 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
 								QuestionCategoryService.FirstOrDefault(cat => cat.Name == themeName);
 							if (questionCategory == null) {
 								questionCategory = new QuestionCategory {Id = Guid.NewGuid(), Name = themeName};
-								QuestionCategoryService.Insert(questionCategory, detectChanges: false);
+								QuestionCategoryService.Insert(questionCategory, saveAutomatically: false);
 							}
 
 							Image imageToAdd = new Image {Id = imageId, SmallImage = ImageFacade.GetImage(imageId, EImageType.SmallImage), BigImage = ImageFacade.GetImage(imageId, EImageType.BigImage), IsUserOwner = false};
 							imageToAdd.Name = Guid.NewGuid().ToString();
 							imageToAdd.QuestionCategory = questionCategory;
 
-							ImagesService.Insert(imageToAdd, detectChanges: false);
+							ImagesService.Insert(imageToAdd, saveAutomatically: false);
 						}
 					}
 
-					QuestionService.Insert(question, detectChanges:false);
+					QuestionService.Insert(question, saveAutomatically: false);
 				}
 
 
@@ -637,7 +651,7 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
 				// null.
 				ticketToUse.TicketCategory = TicketCategoryService.Count() > 1 ? TicketCategoryService.First(i => i.Name == this.CurrentTicket.TicketCategory.Name) : TicketCategoryService.FirstOrDefault();
 
-				TicketService.Insert(ticketToUse, detectChanges: false);
+				TicketService.Insert(ticketToUse, saveAutomatically: false);
 
 				// Every attempt not yet saved becomes one row, and its position in the person's
 				// attempt list becomes AttemptNumber. Entries with an empty question id are
@@ -660,7 +674,7 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
 										   }).ToList();
 
 				foreach (var testReslultToInsert in testResultsToInsert)
-					TestResultService.Insert(testReslultToInsert, detectChanges: false);
+					TestResultService.Insert(testReslultToInsert, saveAutomatically: false);
 
 				// Only the last attempt per person is flagged as saved, and this happens before
 				// commit. If the commit fails the flags stay set and the exception is rethrown
