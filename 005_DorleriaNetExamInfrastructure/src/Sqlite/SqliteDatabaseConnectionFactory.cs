@@ -12,9 +12,28 @@ namespace Dorleria.NetExam.Infrastructure.Sqlite
     /// </summary>
     public class SqliteDatabaseConnectionFactory : IDbConnectionFactory
     {
+        static SqliteDatabaseConnectionFactory()
+        {
+            SQLiteFunction.RegisterFunction(typeof(UpperFunction));
+        }
+
         public DbConnection CreateConnection(string nameOrConnectionString)
         {
             return new SQLiteConnection(nameOrConnectionString);
+        }
+
+        /// <summary>
+        /// SQLite's own upper() changes Latin letters only, while the services compare names
+        /// upper-cased in the database with texts upper-cased in .NET, Cyrillic ones included; this
+        /// upper() is the one .NET applies.
+        /// </summary>
+        [SQLiteFunction(Name = "upper", Arguments = 1, FuncType = FunctionType.Scalar)]
+        private sealed class UpperFunction : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return args[0] is string text ? text.ToUpper() : args[0];
+            }
         }
     }
 

@@ -196,6 +196,9 @@ namespace Dorleria.Tests.UserDatabase
                 data.Instructors.Insert(instructor);
 
                 Assert.True(data.Instructors.UserExists(" " + login.ToLowerInvariant() + " ", Guid.Empty));
+                var cyrillic = new Instructor { Id = Guid.NewGuid(), Nick = Unique("Иван") };
+                data.Instructors.Insert(cyrillic);
+                Assert.True(data.Instructors.UserExists(cyrillic.Nick.ToLower(), Guid.Empty));
                 Assert.False(data.Instructors.UserExists(login, instructor.Id));
                 Assert.False(data.Instructors.UserExists(Unique("Other"), Guid.Empty));
             }
