@@ -77,6 +77,10 @@ namespace Dorleria.IA_Testing
 
             NLoggerWrapper.Log("is update exists {0}", ConnectionBuilder.UpdateExists);
 
+            // Before the splash, so that its message is not hidden behind it, and before the
+            // container, whose unit of work opens the database file.
+            InvalidateDbFile();
+
             m_spashScreen = new SplashScreen(CommonConfiguration.SplashPath);
 
             m_spashScreen.Show(false, true);
@@ -90,10 +94,6 @@ namespace Dorleria.IA_Testing
 
             m_container = container;
 
-            // Runs after the container is built, so a database file restored here is not the one
-            // the unit of work was opened against.
-            InvalidateDbFile();
-
             System.Diagnostics.Trace.WriteLine("UI Thread: " + Thread.CurrentThread.ManagedThreadId);
 
             var language = Language.Instance;
@@ -106,8 +106,8 @@ namespace Dorleria.IA_Testing
         }
         /// <summary>
         /// Makes sure the database file exists. A missing file is replaced by the update file when
-        /// there is one; otherwise the user is told and the process exits. A leftover update file
-        /// next to an existing database is deleted.
+        /// there is one; otherwise the user is told and the process exits. An update file next to
+        /// an existing database is left for the content update, which deletes it when done.
         /// </summary>
         private void InvalidateDbFile()
         { 
@@ -128,10 +128,6 @@ namespace Dorleria.IA_Testing
                     Environment.Exit(0);
                     return;
                 } 
-            }
-            else if (File.Exists(ConnectionBuilder.UpdateFileName))
-            {
-                File.Delete(ConnectionBuilder.UpdateFileName);
             }
         }
         /// <summary>
