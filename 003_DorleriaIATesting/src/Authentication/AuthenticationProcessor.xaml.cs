@@ -24,6 +24,15 @@ namespace Dorleria.IA_Testing.Authentication
             OnSuccess?.Invoke(this, new EventArgs());
         }
 
+        /// <summary>
+        /// Raised when the user gives up signing in.
+        /// </summary>
+        public event EventHandler OnCancel;
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            OnCancel?.Invoke(this, new EventArgs());
+        }
+
         private PasswordBox m_currentBox;
         private string CurrentPasw { get; set; }
 

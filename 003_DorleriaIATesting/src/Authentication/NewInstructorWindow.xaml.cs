@@ -59,8 +59,8 @@ namespace Dorleria.IA_Testing.Authentication
                 loginBox.Focus();
                 return;
             }
-            // Checked before the password fields so a taken login is reported first; the untrimmed
-            // text is passed, so surrounding spaces count here but not in the empty check above.
+            // Checked before the password fields so a taken login is reported first; UserExists
+            // itself ignores surrounding spaces and case.
             if (InstructorService.UserExists(loginBox.Text, instructor.Id))
             {
                 MsgWindow.Show(AuthenticationForm.Current, "Инструктор с таким логином уже существует.", "", EMsgWindowType.Informaton);
