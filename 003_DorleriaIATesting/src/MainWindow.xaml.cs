@@ -365,11 +365,17 @@ namespace Dorleria.IA_Testing
                 .ForEach(x => m_qList.Add(x));
         }
 
+        /// <summary>
+        /// The editor collapses itself on save and on cancel; the list is then reloaded, keeping the
+        /// question the editor selected.
+        /// </summary>
         private void questionEditor_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (questionEditor.Visibility == Visibility.Hidden)
+            if (questionEditor.Visibility != Visibility.Visible)
             {
+                var selected = questionsList.SelectedItem;
                 ReloadQuestions();
+                questionsList.SelectedItem = selected;
             }
         }
 
