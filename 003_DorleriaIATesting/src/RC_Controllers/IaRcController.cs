@@ -16,7 +16,7 @@ internal class ExSerialPort : SerialPort
 	{
 		// Reaches the private stream of SerialPort by reflection and disposes it, swallowing
 		// errors, before the base dispose runs.
-		var inner = (System.IO.Stream)typeof( SerialPort ).GetField( "internalSerialStream",
+		var inner = (System.IO.Stream)typeof( SerialPort ).GetField( "_internalSerialStream",
 			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).GetValue( this );
 		if ( inner != null )
 		{

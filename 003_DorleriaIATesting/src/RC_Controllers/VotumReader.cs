@@ -193,9 +193,9 @@ public static class VotumReader
 		if ( buffer == null || buffer.All( item => item == 0 ) )
 			return;
 
-		// Drops the first byte of the buffer; the copy leaves the last byte of the new array zero.
+		// Drops the first byte of the buffer and keeps all the rest.
 		var b = new byte[ buffer.Length - 1 ];
-		Array.Copy( buffer, 1, b, 0, b.Length - 1 );
+		Array.Copy( buffer, 1, b, 0, b.Length );
 		var pack = new TRemoteData( b );
 
 		if ( pack.MessageId != EThidMessageId.HidRemoteData )

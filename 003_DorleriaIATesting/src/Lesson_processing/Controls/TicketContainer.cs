@@ -53,7 +53,7 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls
 			set => SetValue(PersonAnswersProperty, value);
 		}
 
-		public static readonly DependencyProperty ReadOnlyProperty = DependencyProperty.Register("ReadOnly", typeof(bool), typeof(TicketContainer), new UIPropertyMetadata(null));
+		public static readonly DependencyProperty ReadOnlyProperty = DependencyProperty.Register("ReadOnly", typeof(bool), typeof(TicketContainer), new UIPropertyMetadata(false));
 
 		public bool ReadOnly
 		{

@@ -18,7 +18,7 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
         private static readonly SolidColorBrush s_textColor = Brushes.Black;
 
         public static readonly DependencyProperty CurrentStudentNumberProperty = DependencyProperty.Register(
-            nameof(CurrentStudentNumber), typeof(int), typeof(CandidateSelection), new PropertyMetadata(null));
+            nameof(CurrentStudentNumber), typeof(int), typeof(CandidateSelection), new PropertyMetadata(0));
 
         public static readonly DependencyProperty PersonsProperty = DependencyProperty.Register(
             nameof(Persons), typeof(IEnumerable<IPerson>), typeof(CandidateSelection), new PropertyMetadata(
