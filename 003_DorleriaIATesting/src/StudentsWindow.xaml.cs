@@ -142,14 +142,10 @@ namespace Dorleria.IA_Testing
         {
             registratorControl.Visibility = Visibility.Hidden;
 
-            if (InputTypeService.Instance.CurrentInputType == EInputType.Keyboard)
-            {
-                keyboardLessonTesting.Visibility = Visibility.Visible;
-            }
-            else
-            {
-                rcLessonTesting.Visibility = Visibility.Visible;
-            }
+            // Both controls share one cell, so the one not in use is hidden.
+            var isKeyboard = InputTypeService.Instance.CurrentInputType == EInputType.Keyboard;
+            keyboardLessonTesting.Visibility = isKeyboard ? Visibility.Visible : Visibility.Hidden;
+            rcLessonTesting.Visibility = isKeyboard ? Visibility.Hidden : Visibility.Visible;
             Show();
         }
 

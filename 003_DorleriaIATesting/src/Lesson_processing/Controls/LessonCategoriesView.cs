@@ -467,9 +467,10 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls
                 if (ltc.SupportRegisterPersons)
                 {
                     var registrator = m_studentsWindow.Registrator;
-                    // Entries with Rcid -1 are left out, so only registrations that have a remote
-                    // id are passed to the lesson.
-                    ltc.RegisterPersons(registrator.RegistrationList.Where(x => x.Rcid != -1));
+                    // Entries without a remote (Rcid -1) or whose code was entered on several
+                    // remotes (Rcid -2) are left out, so only registrations that have a remote id
+                    // are passed to the lesson.
+                    ltc.RegisterPersons(registrator.RegistrationList.Where(x => x.Rcid >= 0));
                 }
 
                 ltc.OnStepReportEnabled = stepReportBox.IsChecked.Value;

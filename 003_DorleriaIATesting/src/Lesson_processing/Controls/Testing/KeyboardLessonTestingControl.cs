@@ -419,6 +419,8 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
             var answer = m_questionsList[CurrentQuestionNumber].Answers[answerNumber - 1];
 
             answer.IsSelected = !answer.IsSelected;
+            // Answer does not notify, so the answers on screen are rebuilt to show the change.
+            TicketContainer.AnswersControl.Items.Refresh();
 
             // Add returns false when the number is already present. Removing it then keeps
             // m_answers in step with IsSelected.

@@ -244,9 +244,9 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
 
 		private void DoTimerElapsed()
 		{
-			// While a per-question summary is shown the countdown freezes; the tick is dropped and
-			// not queued for later.
-			if (OnStepReportEnabled && stepReport.IsVisible)
+			// While a per-question summary is shown, or while the next participant is being chosen,
+			// the countdown freezes; the tick is dropped and not queued for later.
+			if ((OnStepReportEnabled && stepReport.IsVisible) || TestingState == ETestingState.Register)
 			{
 				return;
 			}
