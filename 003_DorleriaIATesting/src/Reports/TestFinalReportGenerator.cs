@@ -19,8 +19,7 @@ namespace Dorleria.IA_Testing.Reports
     internal class TestFinalReportGenerator : ReportBase
     {
         /// <summary>
-        /// These counters hold the figures of the body row last built; GetBodyControl reads
-        /// m_missingAnswers after all rows to decide whether to shrink the missed column.
+        /// These counters hold the figures of the body row last built.
         /// </summary>
         private int m_correctAnswers;
         private int m_missingAnswers;
@@ -136,10 +135,9 @@ namespace Dorleria.IA_Testing.Reports
             // the current last row.
             AddFooterRows(grid, grid.RowDefinitions.Count - 1);
 
-            // When the last built body row has no misses, the missed column and the last footer
-            // row are squeezed to one pixel. With no body rows this also applies, as the counter
-            // stays 0.
-            if (m_missingAnswers == 0)
+            // When no row has a miss, the missed column and the last footer row are squeezed to
+            // one pixel.
+            if (QuestionAnswersSet.SelectMany(q => q.QuestionAnswers.Values).All(a => a.All(x => !x.IsMissAnswer)))
             {
                 grid.ColumnDefinitions[grid.ColumnDefinitions.Count - 1].Width = new GridLength(1);
                 grid.RowDefinitions[grid.RowDefinitions.Count - 1].Height = new GridLength(1);
