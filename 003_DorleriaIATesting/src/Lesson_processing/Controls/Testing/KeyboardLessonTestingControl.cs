@@ -387,11 +387,11 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
 
         protected override Dictionary<Guid, List<LessonAnswer>> GetPersonsAnswers()
         {
-            // Only the last entry of the question's answers is reported. It is taken as the
-            // current participant's.
-            var personAndAnswers = m_questionAnswersSet[CurrentQuestionNumber].QuestionAnswers.Last();
-
-            return new Dictionary<Guid, List<LessonAnswer>> {[personAndAnswers.Key] = personAndAnswers.Value};
+            // Only the current participant's answers are reported.
+            return new Dictionary<Guid, List<LessonAnswer>>
+            {
+                [CurrentStudent.Id] = m_questionAnswersSet[CurrentQuestionNumber].QuestionAnswers[CurrentStudent.Id]
+            };
         }
 
         /// <summary>
@@ -459,8 +459,9 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
         protected override bool IsAnswerSetCompleted()
         {
             // The set counts as complete once the current participant's latest answer is no longer
-            // Miss.
-            return m_questionAnswersSet[CurrentQuestionNumber].QuestionAnswers.Last().Value
+            // Miss. A student who retakes keeps the place of the first attempt among the answers,
+            // so the participant is found by id, not by position.
+            return m_questionAnswersSet[CurrentQuestionNumber].QuestionAnswers[CurrentStudent.Id]
                                                               .Last().Answer !=
                    LessonAnswer.ENAnswer.Miss;
         }
