@@ -387,11 +387,11 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
 
         protected override Dictionary<Guid, List<LessonAnswer>> GetPersonsAnswers()
         {
-            // Only the last entry of the question's answers is reported. It is taken as the
-            // current participant's.
-            var personAndAnswers = m_questionAnswersSet[CurrentQuestionNumber].QuestionAnswers.Last();
-
-            return new Dictionary<Guid, List<LessonAnswer>> {[personAndAnswers.Key] = personAndAnswers.Value};
+            // Only the current participant's answers are reported.
+            return new Dictionary<Guid, List<LessonAnswer>>
+            {
+                [CurrentStudent.Id] = m_questionAnswersSet[CurrentQuestionNumber].QuestionAnswers[CurrentStudent.Id]
+            };
         }
 
         /// <summary>
@@ -419,6 +419,8 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
             var answer = m_questionsList[CurrentQuestionNumber].Answers[answerNumber - 1];
 
             answer.IsSelected = !answer.IsSelected;
+            // Answer does not notify, so the answers on screen are rebuilt to show the change.
+            TicketContainer.AnswersControl.Items.Refresh();
 
             // Add returns false when the number is already present. Removing it then keeps
             // m_answers in step with IsSelected.
@@ -457,8 +459,9 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
         protected override bool IsAnswerSetCompleted()
         {
             // The set counts as complete once the current participant's latest answer is no longer
-            // Miss.
-            return m_questionAnswersSet[CurrentQuestionNumber].QuestionAnswers.Last().Value
+            // Miss. A student who retakes keeps the place of the first attempt among the answers,
+            // so the participant is found by id, not by position.
+            return m_questionAnswersSet[CurrentQuestionNumber].QuestionAnswers[CurrentStudent.Id]
                                                               .Last().Answer !=
                    LessonAnswer.ENAnswer.Miss;
         }
