@@ -59,6 +59,8 @@ namespace Dorleria.IA_Testing.Groups_processing
             List<Group> groups = this.GroupService.GetGroupsByInstructor(ClientContext.CurrentInstructorId).ToList();
             GroupsList list = (GroupsList)this.Resources["groupsList"];
             list.Clear();
+            // The first row is the placeholder that creates a new group.
+            list.Add(new FakeGroup());
             groups.ForEach(list.Add);
             groupsListView.EndInit();
         }
@@ -86,6 +88,8 @@ namespace Dorleria.IA_Testing.Groups_processing
                 // Captured before Clear, because clearing the list drops the ListView selection.
                 Student studentToSelect = studentsListView.SelectedItem as Student;
                 studListView.Clear();
+                // The first row is the placeholder that adds a student to this group.
+                studListView.Add(new FakeStudent());
                 this.StudentService.SelectByGroupId(group.Id).ForEach(studListView.Add);
                 FakeStudentContainer.CurrentGroupId = group.Id;
                 if (studentToSelect != null)
