@@ -5,6 +5,7 @@ using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Services;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -52,6 +53,19 @@ namespace Dorleria.IA_Testing.Modal_Windows
 		private static ScrollViewer? s_scvComboBox;
 
 		private const int CustomTicketTypeIndex = 1;
+
+		/// <summary>
+		/// Lists the catalogue's category packs in the order of FakeTicketContainer's category box,
+		/// whose index SelectTicket passes on; standard tickets are listed first.
+		/// </summary>
+		public TicketQuestionsForm()
+		{
+			this.BuildUp();
+			InitializeComponent();
+			cbCategories.ItemsSource = Catalogizer.GetCategoryPackList()
+				.Select(pack => Mapper.Map<TransportCategoryPack>(pack)).ToList();
+			cbTicketType.SelectedIndex = 0;
+		}
 
         [Dependency]
         public ITicketCategoryService TicketCategoryService { get; set; }
