@@ -80,7 +80,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 
 		private void cancelButton_Click(object sender, RoutedEventArgs e)
 		{
-			Visibility = Visibility.Collapsed;
+			Visibility = Visibility.Hidden;
 			imageLibraryBox.IsImageSelected = false;
 			m_delAnswerList.Clear();
 			ResetDataContext();
@@ -93,6 +93,8 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 			// the entity, which throws away any edits not yet pushed.
 			if (DataContext == null || m_ignoreDataContextChange) return;
 			if (!(DataContext is Question)) return;
+			// The question's own picture counts as chosen, so closing the library unused keeps it.
+			NewSelectedImageId = ((Question)DataContext).ImageId ?? Guid.Empty;
 			m_bindingAnswers.Clear();
 			m_answersList.Clear();
 
@@ -256,7 +258,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 			// Rebuilds the answer rows from the saved entity.
 			ResetDataContext();
 			MainWindow.Current.questionsList.SelectedItem = question;
-			Visibility = Visibility.Collapsed;
+			Visibility = Visibility.Hidden;
 			MainWindow.Current.ForceQuestionListUpdate();
 		}
 
@@ -302,8 +304,8 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 				if (imageLibraryBox.IsImageSelected)
 				{
 					imageBox.BeginInit();
-					imageBox.Source = (BitmapImage)
-						new ImageConverter().Convert(imageLibraryBox.SelectedImage, null, null, null);
+					ShowImage((BitmapImage)
+						new ImageConverter().Convert(imageLibraryBox.SelectedImage, null, null, null));
 					imageBox.EndInit();
 					NewSelectedImageId = imageLibraryBox.SelectedImageId;
 				}
@@ -311,7 +313,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 				{
 					if (!ImagesService.Exists(NewSelectedImageId))
 					{
-						imageBox.Source = new BitmapImage((App.DefaultImage));
+						ShowImage(new BitmapImage((App.DefaultImage)));
 						NewSelectedImageId = Guid.Empty;
 					}
 				}
@@ -343,9 +345,18 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 			m_answersList.ToList().ForEach(i1 => i1.OrdinalNumber = i++);
 		}
 
+		/// <summary>
+		/// Shows a picture and keeps imageBox bound to the question's image, so the next question
+		/// shown brings its own picture again.
+		/// </summary>
+		private void ShowImage(BitmapImage image)
+		{
+			imageBox.SetCurrentValue(System.Windows.Controls.Image.SourceProperty, image);
+		}
+
 		private void Btn_ClearImage_Click(object sender, RoutedEventArgs e)
 		{
-			imageBox.Source = new BitmapImage((App.DefaultImage));
+			ShowImage(new BitmapImage((App.DefaultImage)));
 			NewSelectedImageId = Guid.Empty;
 		}
 
@@ -368,7 +379,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 			if (thisQuestion.ImageId != null)
 			{
 				// An image missing from local storage is fetched by id and filed under the
-				// category whose name matches the official question's theme.
+				// category whose name matches the official question's theme, if the user has one.
 				if (!ImagesService.Any(image => image.Id == thisQuestion.ImageId))
 				{
 					var imageId = (Guid)thisQuestion.ImageId;
@@ -381,7 +392,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 						BigImage = await ImageFacade.GetImageAsync(imageId, EImageType.Big),
 						IsUserOwner = false,
 						Name = System.Guid.NewGuid().ToString(),
-						QuestionCategory = QuestionCategoryService.First(category => category.Name == questionThemeName)
+						QuestionCategory = QuestionCategoryService.FirstOrDefault(category => category.Name == questionThemeName)
 					};
 				}
 				else
@@ -389,7 +400,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 			}
 
 			if (thisQuestion.Image != null)
-				imageBox.Source = ImageConverter.ConvertBytesToImage(thisQuestion.Image.BigImage);
+				ShowImage(ImageConverter.ConvertBytesToImage(thisQuestion.Image.BigImage));
 
 			thisQuestion.IsReadOnly = false;
 			thisQuestion.IsArchive = false;
@@ -429,7 +440,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 		{
 			if ((bool)e.NewValue)
 			{
-				if (imageBox.Source == null) imageBox.Source = new BitmapImage(App.DefaultImage);
+				if (imageBox.Source == null) ShowImage(new BitmapImage(App.DefaultImage));
 				// The panel toggle is unchecked and locked for as long as the editor is visible.
 				MainWindow.Current.chPanelVisible.IsChecked = false;
 				MainWindow.Current.chPanelVisible.IsEnabled = false;
