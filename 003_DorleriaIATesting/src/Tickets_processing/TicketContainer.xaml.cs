@@ -50,7 +50,13 @@ namespace Dorleria.IA_Testing.Tickets_processing
         [Dependency]
         public IMapper Mapper { get; set; }
 
-        internal Ticket Ticket
+        [Dependency]
+        public ITicketCategoryService TicketCategoryService { get; set; }
+
+        /// <summary>
+        /// The test this row edits; the list template binds it to the row's item.
+        /// </summary>
+        public Ticket Ticket
         {
             get => GetValue(SourceProperty) as Ticket;
             set => SetValue(SourceProperty, value);
@@ -104,6 +110,13 @@ namespace Dorleria.IA_Testing.Tickets_processing
             {
                 Ticket.CategoryId = Guid.Empty;
             }
+            // Otherwise the chosen pack is stored as the category of the same name, as
+            // FakeTicketContainer stores the category of a new test.
+            else if (TicketCategoryService.FirstOrDefault(category => category.Name == selectedCategory) is TicketCategory stored)
+            {
+                Ticket.TicketCategory = stored;
+                Ticket.CategoryId = stored.Id;
+            }
 
             // Name uses an explicit update trigger, so edits reach the ticket only here; Cancel
             // leaves it unchanged.
@@ -138,7 +151,7 @@ namespace Dorleria.IA_Testing.Tickets_processing
         {
             // Re-reading the bindings on open discards text left from a cancelled edit.
             nameBox.GetBindingExpression(TextBox.TextProperty).UpdateTarget();
-            categoryBox.GetBindingExpression(Selector.SelectedItemProperty).UpdateTarget();
+            categoryBox.GetBindingExpression(Selector.SelectedValueProperty).UpdateTarget();
             UiFunctions.SelectListViewItem(sender as FrameworkElement);
             // The one-way category binding may not match a list item, so the single category is
             // reselected.
