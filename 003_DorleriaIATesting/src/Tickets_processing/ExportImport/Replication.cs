@@ -201,12 +201,14 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
             MsgWindow.Show(Application.Current.MainWindow,
                            LocalizableString.Create("Import.PleaseWait", "Пожалуйста, подождите..."), "", EMsgWindowType.Progress);
             // Change tracking is switched off for the whole batch so that each Insert call does
-            // not rescan every tracked entity; the original setting is put back in the finally
-            // block before the commit.
+            // not rescan every tracked entity; the original setting is put back before the commit.
             bool buffAutoDetectChangesEnabled = QuestionService.UnitOfWork.Database.AutoDetectChangesEnabled;
             QuestionService.UnitOfWork.Database.AutoDetectChangesEnabled = false;
             try
             {
+                // One transaction for the whole import, so that Import's rollback also undoes what
+                // is saved at once on the way (the test results of a replaced test).
+                TicketService.UnitOfWork.StartTransaction();
                 var allCat = TicketCategoryService.GetCustomCategoryList();
                 foreach (ImportTicket impTicket in importTickets.Where(t => t.IsChecked))
                 {
@@ -244,15 +246,15 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
                     ImportQuestions(dataSet, curTicketRow, newTicket, imagesSkipped);
                     TicketService.Insert(newTicket, false);
                 }
+
+                QuestionService.UnitOfWork.Database.AutoDetectChangesEnabled = buffAutoDetectChangesEnabled;
+                // Changes made with saving deferred (the false arguments) are written here, once
+                // every checked test is in place; when one fails, Import rolls them all back.
+                TicketService.UnitOfWork.CommitTransaction();
             }
             finally
             {
                 QuestionService.UnitOfWork.Database.AutoDetectChangesEnabled = buffAutoDetectChangesEnabled;
-                // The commit sits in finally, so it runs even when an insert throws. Import then
-                // calls RollbackTransaction in its catch after this commit has already run, so
-                // whether anything is rolled back depends on the unit of work. Changes made with
-                // saving deferred (the false arguments) are written here.
-                TicketService.UnitOfWork.CommitTransaction();
                 MsgWindow.Close();
             }
         }
