@@ -88,11 +88,10 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
             // gives null here.
             var asd = lbTikets.ItemsSource as List<TicketCheckabled>;
 
-            // Entries are plain properties with no change notification, so the batch toggle is
-            // wrapped in BeginInit/EndInit for the list to pick up the new states.
-            lbTikets.BeginInit();
+            // Entries are plain properties with no change notification, so the list is refreshed
+            // to show the new states.
             asd.ForEach(i => i.IsChecked = value);
-            lbTikets.EndInit();
+            lbTikets.Items.Refresh();
         }
 
         private void Btn_Unselect_Click(object sender, RoutedEventArgs e)

@@ -122,10 +122,10 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
         private void ItemSelecedAll(bool value)
         {
             var source = (this.lbTickets.ItemsSource as List<ImportTicket>);
-            // Wraps the bulk change of every item in one initialization pass of the list box.
-            this.lbTickets.BeginInit();
-            source.ForEach(i => i.IsChecked = value);
-            this.lbTickets.EndInit();
+            // Tests whose category is missing stay unticked. The rows do not notify changes, so
+            // the list is refreshed to show the new states.
+            source.Where(i => i.Action != ImportTicketAction.MissingCategory).ToList().ForEach(i => i.IsChecked = value);
+            this.lbTickets.Items.Refresh();
         }
 
         private void Btn_SenectAll_Click(object sender, RoutedEventArgs e)
