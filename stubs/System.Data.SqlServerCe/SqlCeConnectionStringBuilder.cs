@@ -21,11 +21,12 @@ namespace System.Data.SqlServerCe
 
         /// <summary>
         /// The SQLite connection string for the same file. SQL CE's other settings have no SQLite
-        /// counterpart; the file must exist, as SQL CE requires.
+        /// counterpart; the file must exist, as SQL CE requires. GUIDs are kept as text, as in the user
+        /// database.
         /// </summary>
         internal string ToSQLiteConnectionString()
         {
-            return new SQLiteConnectionStringBuilder { DataSource = (string)this["Data Source"], FailIfMissing = true }.ConnectionString;
+            return new SQLiteConnectionStringBuilder { DataSource = (string)this["Data Source"], FailIfMissing = true, BinaryGUID = false }.ConnectionString;
         }
     }
 }

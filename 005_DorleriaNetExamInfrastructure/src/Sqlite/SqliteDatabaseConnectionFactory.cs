@@ -17,9 +17,13 @@ namespace Dorleria.NetExam.Infrastructure.Sqlite
             SQLiteFunction.RegisterFunction(typeof(UpperFunction));
         }
 
+        /// <summary>
+        /// GUIDs are kept as text: Entity Framework sends the GUIDs of its queries as text
+        /// parameters, which never equal GUIDs kept as blobs, SQLite's default.
+        /// </summary>
         public DbConnection CreateConnection(string nameOrConnectionString)
         {
-            return new SQLiteConnection(nameOrConnectionString);
+            return new SQLiteConnection(new SQLiteConnectionStringBuilder(nameOrConnectionString) { BinaryGUID = false }.ConnectionString);
         }
 
         /// <summary>

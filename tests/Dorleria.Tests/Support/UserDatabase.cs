@@ -42,7 +42,8 @@ namespace Dorleria.Tests.Support
 
         public static SQLiteConnection Open(string connectionString = null)
         {
-            var connection = new SQLiteConnection(connectionString ?? ConnectionString);
+            var connection = new SQLiteConnection(
+                new SQLiteConnectionStringBuilder(connectionString ?? ConnectionString) { BinaryGUID = false }.ConnectionString);
             connection.Open();
             return connection;
         }
