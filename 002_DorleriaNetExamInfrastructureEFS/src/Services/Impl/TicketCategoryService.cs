@@ -70,8 +70,9 @@ namespace Dorleria.NetExam.Infrastructure.EF.Shared.Services.Impl
         public TicketCategory GetByName(string categoryName)
         {
             // The name match ignores case by the current culture, and this search also finds the
-            // categories the other methods leave out.
-            return SelectAll().FirstOrDefault(x =>
+            // categories the other methods leave out. A query cannot compare by culture, so the
+            // few categories are compared in memory.
+            return SelectAll().AsEnumerable().FirstOrDefault(x =>
                 string.Equals(x.Name, categoryName, StringComparison.CurrentCultureIgnoreCase));
         }
 
