@@ -90,7 +90,8 @@ namespace Dorleria.Tests.Facades
             var instructor = Guid.NewGuid();
             var first = new TicketCategory { Id = Guid.NewGuid(), Name = "F" + Guid.NewGuid().ToString("N").Substring(0, 8) };
             var second = new TicketCategory { Id = Guid.NewGuid(), Name = "S" + Guid.NewGuid().ToString("N").Substring(0, 8) };
-            using var data = new DataLayer();
+            using var catalog = new TestCatalog();
+            using var data = new DataLayer(catalog.Database);
             data.Categories.BatchInsert(new[] { first, second });
             data.Tickets.BatchInsert(new[]
             {
@@ -115,7 +116,8 @@ namespace Dorleria.Tests.Facades
             var second = new Question { Id = Guid.NewGuid(), Text = "second", TicketId = ticket, OriginalNum = 1 };
             second.Answers.Add(new Answer { Id = Guid.NewGuid(), Text = "y", OrdinalNumber = 1, IsCorrect = true });
             second.Answers.Add(new Answer { Id = Guid.NewGuid(), Text = "x", OrdinalNumber = 0 });
-            using (var data = new DataLayer())
+            using var catalog = new TestCatalog();
+            using (var data = new DataLayer(catalog.Database))
             {
                 data.Questions.BatchInsert(new[]
                 {
@@ -125,7 +127,7 @@ namespace Dorleria.Tests.Facades
                 });
             }
 
-            using (var data = new DataLayer())
+            using (var data = new DataLayer(catalog.Database))
             {
                 var questions = (await data.Container.Resolve<IQuestionFacade>().GetQuestionListByTicketIdAsync(ticket, true)).ToList();
 

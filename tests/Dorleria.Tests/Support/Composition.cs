@@ -32,7 +32,9 @@ namespace Dorleria.Tests.Support
             DALInitializer.Initialize(registrator, connectionString);
             if (catalog != null)
             {
-                container.RegisterInstance(catalog);
+                // The test's catalog outlives the container, which would dispose an instance of
+                // its own.
+                container.RegisterInstance(catalog, new ExternallyControlledLifetimeManager());
             }
 
             return container;
