@@ -12,7 +12,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 namespace Dorleria.IA_Testing.Groups_processing
 {
-    public partial class StudentContaner
+    public partial class StudentContainer
     {
         private readonly string m_deleteText =
             (string)LocalizableString.Create("StudentContainer.DeleteText", "Вы действительно хотите удалить курсанта и всю информацию, связанную с ним?");
@@ -25,7 +25,7 @@ namespace Dorleria.IA_Testing.Groups_processing
         public static readonly MethodInfo TextCompositionTextProperty =
                 typeof(TextComposition).GetProperty("Text", BindingFlags.Public | BindingFlags.Instance).GetSetMethod(true);
 
-        public StudentContaner()
+        public StudentContainer()
         {
             this.BuildUp();
             this.InitializeComponent();
