@@ -452,6 +452,12 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls
             // This is a second query for the same question list. The check at 478 discards its
             // result, so the list the lesson uses comes from this call.
             var questionList = (await this.QuestionFacade.GetQuestionListByTicketIdAsync(curTicket.Id, curTicket.IsCustom.Value)).ToList();
+            // "Перемешать вопросы" of the testing options: the lesson shows the questions in a random order.
+            if (rbTestingOn.IsChecked.GetValueOrDefault() && m_studentsWindow.ShuffleQuestions)
+            {
+                var random = new Random();
+                questionList = questionList.OrderBy(x => random.Next()).ToList();
+            }
 
             ltc.QuestionsList.Clear();
             questionList.ForEach(x => ltc.QuestionsList.Add(x));

@@ -206,8 +206,8 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
             QuestionService.UnitOfWork.Database.AutoDetectChangesEnabled = false;
             try
             {
-                // One transaction for the whole import, so that Import's rollback also undoes what
-                // is saved at once on the way (the test results of a replaced test).
+                // One transaction for the whole import, committed at the end, so that Import's
+                // rollback undoes all of it (the test results of a replaced test included).
                 TicketService.UnitOfWork.StartTransaction();
                 var allCat = TicketCategoryService.GetCustomCategoryList();
                 foreach (ImportTicket impTicket in importTickets.Where(t => t.IsChecked))
@@ -219,7 +219,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
                         // one. Its test results are deleted first, then the ticket itself, and the
                         // imported copy is inserted under the same name with a fresh Id.
                         Ticket ticket = TicketService.SelectByInstructorId(ClientContext.CurrentInstructorId).First(t => t.Id == impTicket.UpdateTicket.Id);
-                        ticket.TestResults.ToList().ForEach(t => TestResultService.Delete(t, true));
+                        ticket.TestResults.ToList().ForEach(t => TestResultService.Delete(t, false));
                         TicketService.Delete(ticket, false);
                     }
 

@@ -12,6 +12,7 @@ namespace Microsoft.Office.Interop.Excel
 	[ComImport]
 	[TypeIdentifier]
 	[Guid("000208D7-0000-0000-C000-000000000046")]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[CompilerGenerated]
 	public interface Sheets : IEnumerable
 	{
