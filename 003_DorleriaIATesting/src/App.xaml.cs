@@ -7,6 +7,7 @@ using Dorleria.IA_Testing.Tickets_processing.ExportImport;
 using Dorleria.NetExam.Common;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
 using Dorleria.NetExam.Infrastructure.IoC;
+using Dorleria.NetExam.Infrastructure.LiteDB;
 using Dorleria.Protection.Core.Services.ProtectionService;
 using Dorleria.Protection.Core.Services.SecurityChecker;
 using Dorleria.Protection.Guardant.Wrappers;
@@ -107,7 +108,9 @@ namespace Dorleria.IA_Testing
         /// <summary>
         /// Makes sure the database file exists. A missing file is replaced by the update file when
         /// there is one; otherwise the user is told and the process exits. An update file next to
-        /// an existing database is left for the content update, which deletes it when done.
+        /// an existing database is left for the content update, which deletes it when done. Where
+        /// no official catalog is installed yet, the one that ships beside the program is put in
+        /// place; an installed catalog is left as it is.
         /// </summary>
         private void InvalidateDbFile()
         { 
@@ -128,6 +131,13 @@ namespace Dorleria.IA_Testing
                     Environment.Exit(0);
                     return;
                 } 
+            }
+
+            var catalogFile = Path.Combine(KnownConfiguration.s_applicationDataRootFolderPath, CommonConfiguration.DatabaseName);
+            if (!File.Exists(catalogFile))
+            {
+                Directory.CreateDirectory(KnownConfiguration.s_applicationDataRootFolderPath);
+                File.Copy(Path.Combine(AppContext.BaseDirectory, CommonConfiguration.DatabaseName), catalogFile);
             }
         }
         /// <summary>

@@ -34,10 +34,6 @@ public abstract class LiteDbDatabaseBase : ILiteDbDatabase
         m_databaseFilePath = databaseFilePath;
         m_database = new Lazy<ILiteDatabase>(CreateConfiguredLiteDatabase);
 
-        // No official catalog ships with the program: where none is installed, its folder is made
-        // and LiteDB opens an empty catalog there, so the program starts with no official tickets.
-        Directory.CreateDirectory(Path.GetDirectoryName(databaseFilePath));
-
         // Runs on every construction, before the lazy connection is ever opened, so the file is
         // upgraded first.
         EnsureUpgraded();

@@ -1,17 +1,52 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Dorleria.NetExam.Common;
 using Dorleria.NetExam.Infrastructure.Common.Enums;
+using Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer;
 using Dorleria.NetExam.Infrastructure.LiteDB.Services.Image;
+using Dorleria.NetExam.Infrastructure.LiteDB.Services.Secret;
 using Dorleria.NetExam.Infrastructure.LiteDB.Storages.Catalog.Group;
 using Dorleria.NetExam.Infrastructure.LiteDB.Storages.Catalog.Image;
+using Dorleria.Tests.Support;
 using LiteDB;
+using Unity;
 using Xunit;
 
 namespace Dorleria.Tests.Catalog
 {
     public class CatalogTests
     {
+        [Fact]
+        public async Task ShippedCatalogListsThePacksOfTheUserDatabaseWithTheirTicketsAndThemes()
+        {
+            // Put in place as the program does where no catalog is installed: a copy of the file
+            // beside the program.
+            var filePath = Path.Combine(Path.GetTempPath(), "dorleria-shipped-" + Guid.NewGuid().ToString("N") + ".db");
+            File.Copy(Path.Combine(AppContext.BaseDirectory, CommonConfiguration.DatabaseName), filePath);
+            try
+            {
+                using var database = new TestCatalogDatabase(new SecretService(), filePath);
+                var catalogizer = Composition.Register("Data Source=:memory:", database).Resolve<ICatalogizer>();
+
+                var packs = catalogizer.GetCategoryPackList();
+                Assert.Equal(new[] { "AB", "CD" }, packs.Select(p => p.Name));
+                foreach (var pack in packs)
+                {
+                    var tickets = await catalogizer.GetTicketListAsync(pack.Id);
+                    Assert.Equal(new[] { "1", "2" }, tickets.Select(t => t.Name));
+                    Assert.Equal(3, (await catalogizer.GetQuestionListByTicketIdAsync(tickets[0].Id)).Count);
+                    Assert.Equal(2, (await catalogizer.GetThemeListAsync(pack.Id)).Count);
+                }
+                Assert.Equal(new[] { "1. Тема 1", "2. Тема 2" }, (await catalogizer.GetThemeListAsync()).Select(t => t.Name));
+            }
+            finally
+            {
+                File.Delete(filePath);
+            }
+        }
+
         [Fact]
         public async Task CatalogOpensWithThePasswordTheSecretServiceReveals()
         {
