@@ -133,11 +133,10 @@ namespace Dorleria.IA_Testing
                 } 
             }
 
-            var catalogFile = Path.Combine(KnownConfiguration.s_applicationDataRootFolderPath, CommonConfiguration.DatabaseName);
-            if (!File.Exists(catalogFile))
+            if (!File.Exists(KnownConfiguration.s_catalogFilePath))
             {
                 Directory.CreateDirectory(KnownConfiguration.s_applicationDataRootFolderPath);
-                File.Copy(Path.Combine(AppContext.BaseDirectory, CommonConfiguration.DatabaseName), catalogFile);
+                File.Copy(Path.Combine(AppContext.BaseDirectory, CommonConfiguration.DatabaseName), KnownConfiguration.s_catalogFilePath);
             }
         }
         /// <summary>

@@ -23,4 +23,9 @@ public static class KnownConfiguration
 	/// </summary>
 	public static readonly string s_applicationDataRootFolderPath
 		= Path.Combine(GetCommonApplicationDataFolderPath(), "Example Vendor", CommonConfiguration.SoftwareName);
+
+	/// <summary>
+	/// The official catalog the program opens, and where it puts the one that ships with it.
+	/// </summary>
+	public static readonly string s_catalogFilePath = Path.Combine(s_applicationDataRootFolderPath, CommonConfiguration.DatabaseName);
 }

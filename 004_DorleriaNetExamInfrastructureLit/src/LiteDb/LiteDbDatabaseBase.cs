@@ -21,7 +21,7 @@ public abstract class LiteDbDatabaseBase : ILiteDbDatabase
     private bool m_disposed;
 
     protected LiteDbDatabaseBase(ISecretService secretService)
-        : this(secretService, Path.Combine(KnownConfiguration.s_applicationDataRootFolderPath, CommonConfiguration.DatabaseName))
+        : this(secretService, KnownConfiguration.s_catalogFilePath)
     {
     }
 

@@ -8,10 +8,7 @@ namespace Dorleria.Toolkit.Annotations
     public sealed class UsedImplicitlyAttribute : Attribute
     {
     }
-}
 
-namespace Dorleria.Toolkit.Annotations
-{
     [AttributeUsage(AttributeTargets.All, Inherited = false)]
     public sealed class PublicAPIAttribute : Attribute
     {
