@@ -156,10 +156,9 @@ namespace Dorleria.IA_Testing.Reports
                 // picks the same attempt for every question.
                 var allAnswers = tr.OrderBy(tr_ => tr_.Question.OriginalNum).ThenBy(tr_ => tr_.AttemptNumber)
                     .GroupBy(tr_ => tr_.QuestionId).ToList();
-                // The number of attempt rows comes from the first question only; every other
-                // question must have at least as many attempts, or First() after Skip throws and
-                // ExecuteReport shows the message instead of a grid.
-                for (var answerIndex = 0; answerIndex < allAnswers.First().Count(); answerIndex++)
+                // One row per attempt of the question with the most attempts; a question with
+                // fewer attempts shows "-" in the extra rows and counts as missed there.
+                for (var answerIndex = 0; answerIndex < allAnswers.Max(a => a.Count()); answerIndex++)
                 {
                     // очередная попытка
                     bodyGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(36) });
@@ -174,14 +173,14 @@ namespace Dorleria.IA_Testing.Reports
                     foreach (var answers in allAnswers)
                     {
                         // Takes the answerIndex-th attempt of this question, one row per attempt.
-                        var answer = answers.Skip(answerIndex).First();
+                        var answer = answers.Skip(answerIndex).FirstOrDefault();
                         // A missing answer time counts as 0 seconds in both the cell and the row
                         // total.
-                        var durationAnswer = answer.AnswerTime ?? 0;
+                        var durationAnswer = answer?.AnswerTime ?? 0;
                         durationAnswerTotal += durationAnswer;
                         // IsRightAnswer: 1 is right, 0 is wrong, any other value, including null,
                         // is shown as missed with "-".
-                        if (answer.IsRightAnswer == 1)
+                        if (answer?.IsRightAnswer == 1)
                         {
                             AddStringToGrid(bodyGrid, currentRow, columnIndex,
                                 durationAnswer + " c.",
@@ -198,7 +197,7 @@ namespace Dorleria.IA_Testing.Reports
                             }
                             rights++;
                         }
-                        else if (answer.IsRightAnswer == 0)
+                        else if (answer?.IsRightAnswer == 0)
                         {
                             AddStringToGrid(bodyGrid, currentRow, columnIndex,
                                 durationAnswer + " c.",
@@ -217,13 +216,13 @@ namespace Dorleria.IA_Testing.Reports
                         {
                             AddStringToGrid(bodyGrid, currentRow, columnIndex,
                                 "-", new Thickness(0.5));
-                            if (missedCountDictionary.Keys.Any(k => k == answer.Question.OriginalNum))
+                            if (missedCountDictionary.Keys.Any(k => k == answers.First().Question.OriginalNum))
                             {
-                                missedCountDictionary[answer.Question.OriginalNum]++;
+                                missedCountDictionary[answers.First().Question.OriginalNum]++;
                             }
                             else
                             {
-                                missedCountDictionary[answer.Question.OriginalNum] = 1;
+                                missedCountDictionary[answers.First().Question.OriginalNum] = 1;
                             }
                             misses++;
                         }

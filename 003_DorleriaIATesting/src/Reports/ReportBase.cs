@@ -119,8 +119,8 @@ namespace Dorleria.IA_Testing.Reports
             var contentControl = bq.Child as ContentControl;
             contentControl.FontSize = CurrentFontSize;
             contentControl.Content = content;
-            contentControl.HorizontalContentAlignment = HorizontalAlignment.Center;
-            contentControl.VerticalContentAlignment = VerticalAlignment.Center;
+            contentControl.HorizontalContentAlignment = HorizontalAlignment.Stretch;
+            contentControl.VerticalContentAlignment = VerticalAlignment.Stretch;
 
             // The border is added to the grid before its row and column are set; both are attached
             // properties, so they still apply when set after adding.
@@ -183,7 +183,7 @@ namespace Dorleria.IA_Testing.Reports
             canvasTitle.Children.Add(line);
 
             // Marked as a title cell with both titles joined by a backslash for the table copy.
-            m_dataTable[row][col] = new CellValue(true) { Value = titleDown + " \\ " + titleUp };
+            m_dataTable[row][col] = new CellValue(true) { Borders = borders, ColorBrush = brush, Value = titleDown + " \\ " + titleUp };
 
             return AddContentToGrid(bodyGrid, row, col, canvasTitle, borders);
         }
