@@ -212,142 +212,154 @@ namespace Dorleria.IA_Testing.Reports
 
             //Запускаем приложение Microsoft Excel
             Excel.Application excelApp = new Excel.Application();
-
-            // Создаём рабочую книгу
-            excelApp.Workbooks.Add();
-            Excel.Workbook workbook = excelApp.Workbooks[1];
-            // Создаём рабочий лист
-            // Excel's cell ranges are indexed properties, reached late-bound.
-            dynamic worksheet = workbook.Sheets[1];
-
-            // Подготовка ячеек для вывода данных
-            for (int i = 1; i <= 6; i++)
+            try
             {
-                worksheet.Range["A" + i, "H" + i].Merge();
-                worksheet.Range["A" + i, "H" + i].Font.Bold = true;
-                worksheet.Range["I" + i, "Q" + i].Merge();
-                worksheet.Range["I" + i, "Q" + i].HorizontalAlignment = Excel.XlHAlign.xlHAlignRight;
-            }
+                // Создаём рабочую книгу
+                excelApp.Workbooks.Add();
+                Excel.Workbook workbook = excelApp.Workbooks[1];
+                // Создаём рабочий лист
+                // Excel's cell ranges are indexed properties, reached late-bound.
+                dynamic worksheet = workbook.Sheets[1];
 
-            // Вывод информации о тесте
-            int row = 1;
-            worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.TestName", "Название теста:");
-            worksheet.Range["I" + row, "O" + row].Value2 = testInfo.Ticket.Name.ToString();
-            row++;
-            // The category row is written only when the mapper returns a non-empty name. The rows
-            // after it shift up by one when it is absent.
-            string categoryName = m_categoryMapper.GetCategoryName(testInfo.Ticket.TicketCategory);
-            if (!string.IsNullOrEmpty(categoryName))
-            {
-                worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.Category", "Комплект:");
-                worksheet.Range["I" + row, "O" + row].Value2 = categoryName;
+                // Подготовка ячеек для вывода данных
+                for (int i = 1; i <= 6; i++)
+                {
+                    worksheet.Range["A" + i, "H" + i].Merge();
+                    worksheet.Range["A" + i, "H" + i].Font.Bold = true;
+                    worksheet.Range["I" + i, "Q" + i].Merge();
+                    worksheet.Range["I" + i, "Q" + i].HorizontalAlignment = Excel.XlHAlign.xlHAlignRight;
+                }
+
+                // Вывод информации о тесте
+                int row = 1;
+                worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.TestName", "Название теста:");
+                worksheet.Range["I" + row, "O" + row].Value2 = testInfo.Ticket.Name.ToString();
                 row++;
-            }
-            string strGroupCat = string.IsNullOrEmpty(testInfo.GroupCategory) ? String.Empty : (" (" + testInfo.GroupCategory + ")");
-            worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.Group", "Группа:");
-            worksheet.Range["I" + row, "O" + row].Value2 = testInfo.Group.Name.ToString() + strGroupCat;
-            row++;
-            worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.Date", "Дата:");
-            worksheet.Range["I" + row, "O" + row].Value2 = ((DateTime)testInfo.TestDt).ToString("HH:mm dd.MM.yyyy");
-            row++;
-            worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.StudentsCount", "Количество присутствующих курсантов:");
-            worksheet.Range["I" + row, "O" + row].Value2 = testInfo.StudentTestCount.ToString();
-            row++;
-            worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.QuestionsCount", "Количество вопросов:");
-            worksheet.Range["I" + row, "O" + row].Value2 = testInfo.QuestionCount.ToString();
-            row++;
+                // The category row is written only when the mapper returns a non-empty name. The rows
+                // after it shift up by one when it is absent.
+                string categoryName = m_categoryMapper.GetCategoryName(testInfo.Ticket.TicketCategory);
+                if (!string.IsNullOrEmpty(categoryName))
+                {
+                    worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.Category", "Комплект:");
+                    worksheet.Range["I" + row, "O" + row].Value2 = categoryName;
+                    row++;
+                }
+                string strGroupCat = string.IsNullOrEmpty(testInfo.GroupCategory) ? String.Empty : (" (" + testInfo.GroupCategory + ")");
+                worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.Group", "Группа:");
+                worksheet.Range["I" + row, "O" + row].Value2 = testInfo.Group.Name.ToString() + strGroupCat;
+                row++;
+                worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.Date", "Дата:");
+                worksheet.Range["I" + row, "O" + row].Value2 = ((DateTime)testInfo.TestDt).ToString("HH:mm dd.MM.yyyy");
+                row++;
+                worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.StudentsCount", "Количество присутствующих курсантов:");
+                worksheet.Range["I" + row, "O" + row].Value2 = testInfo.StudentTestCount.ToString();
+                row++;
+                worksheet.Range["A" + row, "H" + row].Value2 = LocalizationService.Instance.GetValueOrDefault("GroupReport.QuestionsCount", "Количество вопросов:");
+                worksheet.Range["I" + row, "O" + row].Value2 = testInfo.QuestionCount.ToString();
+                row++;
 
 
-            // Записали информацию о тесте
-            int rowBound = row;
-            // Создаем диагональную черту для первой ячейки таблицы
-            worksheet.Range["A" + (rowBound + 1), "A" + (rowBound + 1)].Borders[Excel.XlBordersIndex.xlDiagonalDown].Weight = 1;
-            // Together with the diagonal in A above, this makes a split header cell over the 2x2
-            // block A..B of the two header rows.
-            worksheet.Range["B" + (rowBound + 2), "B" + (rowBound + 2)].Borders[Excel.XlBordersIndex.xlDiagonalDown].Weight = 1;
+                // Записали информацию о тесте
+                int rowBound = row;
+                // Создаем диагональную черту для первой ячейки таблицы
+                worksheet.Range["A" + (rowBound + 1), "A" + (rowBound + 1)].Borders[Excel.XlBordersIndex.xlDiagonalDown].Weight = 1;
+                // Together with the diagonal in A above, this makes a split header cell over the 2x2
+                // block A..B of the two header rows.
+                worksheet.Range["B" + (rowBound + 2), "B" + (rowBound + 2)].Borders[Excel.XlBordersIndex.xlDiagonalDown].Weight = 1;
 
-            // Записываем первую строчку таблицы
-            string[] sd = resultTable[0][0].Value.ToString().Split('\\');
-            worksheet.Range["A" + (rowBound + 2), "A" + (rowBound + 2)].Value = sd.First() + "          ";
-            worksheet.Range["A" + (rowBound + 2), "A" + (rowBound + 2)].Font.Bold = true;
-            worksheet.Range["B" + (rowBound + 1), "B" + (rowBound + 1)].Value = sd.Last() + "                    ";
-            worksheet.Range["B" + (rowBound + 1), "B" + (rowBound + 1)].Font.Bold = true;
-            worksheet.Range["A" + (rowBound + 1), "B" + (rowBound + 2)].BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin,
-                Excel.XlColorIndex.xlColorIndexAutomatic, 1);
+                // Записываем первую строчку таблицы
+                string[] sd = resultTable[0][0].Value.ToString().Split('\\');
+                worksheet.Range["A" + (rowBound + 2), "A" + (rowBound + 2)].Value = sd.First() + "          ";
+                worksheet.Range["A" + (rowBound + 2), "A" + (rowBound + 2)].Font.Bold = true;
+                worksheet.Range["B" + (rowBound + 1), "B" + (rowBound + 1)].Value = sd.Last() + "                    ";
+                worksheet.Range["B" + (rowBound + 1), "B" + (rowBound + 1)].Font.Bold = true;
+                worksheet.Range["A" + (rowBound + 1), "B" + (rowBound + 2)].BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin,
+                    Excel.XlColorIndex.xlColorIndexAutomatic, 1);
 
-            // Записываем первый столбец с фамилиями
-            for (int i = 3; i <= resultTable.RowCount + 1; i++)
-            {
-                var ex = worksheet.Range["A" + (i + rowBound), "B" + (i + rowBound)];
-                ex.Merge();
-                ex.Value2 = resultTable[i - 2][0].Value.ToString();
-                ex.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin, Excel.XlColorIndex.xlColorIndexAutomatic, 1);
-                ex.Font.Bold = true;
-                ex.EntireColumn.AutoFit(); //Автоподбор ширины
-                ex.HorizontalAlignment = Excel.XlHAlign.xlHAlignLeft;
-            }
+                // Записываем первый столбец с фамилиями
+                for (int i = 3; i <= resultTable.RowCount + 1; i++)
+                {
+                    var ex = worksheet.Range["A" + (i + rowBound), "B" + (i + rowBound)];
+                    ex.Merge();
+                    ex.Value2 = resultTable[i - 2][0].Value.ToString();
+                    ex.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin, Excel.XlColorIndex.xlColorIndexAutomatic, 1);
+                    ex.Font.Bold = true;
+                    ex.EntireColumn.AutoFit(); //Автоподбор ширины
+                    ex.HorizontalAlignment = Excel.XlHAlign.xlHAlignLeft;
+                }
 
-            // Устанавливаем ширину ячейки фамилий равную ячейкам с ответами
-            worksheet.Range["A" + (rowBound + 1), "A" + (rowBound + 1)].EntireColumn.ColumnWidth =
-                worksheet.Range["B" + (rowBound + 2), "B" + (rowBound + 2)].EntireColumn.ColumnWidth;
+                // Устанавливаем ширину ячейки фамилий равную ячейкам с ответами
+                worksheet.Range["A" + (rowBound + 1), "A" + (rowBound + 1)].EntireColumn.ColumnWidth =
+                    worksheet.Range["B" + (rowBound + 2), "B" + (rowBound + 2)].EntireColumn.ColumnWidth;
                 
 
-            // Записываем заголовки столбцов (вопросы с номерами)
-            for (int i = 3; i <= resultTable.ColumnCount + 1; i++)
-            {
-                dynamic Rng = worksheet.Range[worksheet.Cells[1 + rowBound, i],
-                        worksheet.Cells[2 + rowBound, i]];
-                Rng.Merge();
-                Rng.Value2 = resultTable[0][i - 2].Value.ToString();
-                Rng.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin, Excel.XlColorIndex.xlColorIndexAutomatic, 1);
-                Rng.Font.Bold = true;
-                Rng.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-                Rng.EntireColumn.AutoFit();
-                if (resultTable[0][i - 2].ColorBrush != null)
+                // Записываем заголовки столбцов (вопросы с номерами)
+                for (int i = 3; i <= resultTable.ColumnCount + 1; i++)
                 {
-                    // Brushes are matched by their string form against the brush colours in
-                    // GroupReportGrid. Only the new-question and updated-question colours are
-                    // carried into the sheet.
-                    if (resultTable[0][i - 2].ColorBrush.ToString() == GroupReportGrid.GetBrushNewQuestion.Color.ToString())
-                        Rng.Interior.Color = ColorTranslator.ToOle((System.Drawing.Color)new ColorConverter().ConvertFrom(GroupReportGrid.GetBrushNewQuestion.Color.ToString()));
-                    else if (resultTable[0][i - 2].ColorBrush.ToString() == GroupReportGrid.GetBrushUpdateQuestion.Color.ToString())
-                        Rng.Interior.Color = ColorTranslator.ToOle((System.Drawing.Color)new ColorConverter().ConvertFrom(GroupReportGrid.GetBrushUpdateQuestion.Color.ToString()));
-
-                }
-            }
-            
-
-            // Index 0 in both dimensions is headers and names, so answers start at 1. They are
-            // written at row k + 2 + rowBound and column j + 2, which keeps them aligned with the
-            // header columns.
-            for (int k = 1; k < resultTable.RowCount; k++)
-            {
-                for (int j = 1; j < resultTable.ColumnCount; j++)
-                {
-                    var cell = resultTable[k][j];
-                    if (cell != null)
+                    dynamic Rng = worksheet.Range[worksheet.Cells[1 + rowBound, i],
+                            worksheet.Cells[2 + rowBound, i]];
+                    Rng.Merge();
+                    Rng.Value2 = resultTable[0][i - 2].Value.ToString();
+                    Rng.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin, Excel.XlColorIndex.xlColorIndexAutomatic, 1);
+                    Rng.Font.Bold = true;
+                    Rng.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                    Rng.EntireColumn.AutoFit();
+                    if (resultTable[0][i - 2].ColorBrush != null)
                     {
+                        // Brushes are matched by their string form against the brush colours in
+                        // GroupReportGrid. Only the new-question and updated-question colours are
+                        // carried into the sheet.
+                        if (resultTable[0][i - 2].ColorBrush.ToString() == GroupReportGrid.GetBrushNewQuestion.Color.ToString())
+                            Rng.Interior.Color = ColorTranslator.ToOle((System.Drawing.Color)new ColorConverter().ConvertFrom(GroupReportGrid.GetBrushNewQuestion.Color.ToString()));
+                        else if (resultTable[0][i - 2].ColorBrush.ToString() == GroupReportGrid.GetBrushUpdateQuestion.Color.ToString())
+                            Rng.Interior.Color = ColorTranslator.ToOle((System.Drawing.Color)new ColorConverter().ConvertFrom(GroupReportGrid.GetBrushUpdateQuestion.Color.ToString()));
 
-                        var Rng = worksheet.Cells[k + 2 + rowBound, j + 2];
-                        Rng.Value2 = cell.Value.ToString();
-                        Rng.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-                        Rng.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin, Excel.XlColorIndex.xlColorIndexAutomatic, 1);
-                        if (cell.ColorBrush != null)
-                        {
-                            // Only the wrong-answer and right-answer brushes are mapped to fills.
-                            // Cells with any other brush stay uncoloured.
-                            if (cell.ColorBrush.ToString() == GroupReportGrid.GetBrushFalseAnswer.ToString())
-                                Rng.Interior.Color = Excel.XlRgbColor.rgbRed;
-                            else if (cell.ColorBrush.ToString() == GroupReportGrid.GetBrushTrueAnswer.ToString())
-                                Rng.Interior.Color = Excel.XlRgbColor.rgbGreen;
-                        }
-                        Rng.EntireColumn.AutoFit();
                     }
                 }
-            }
+            
 
-            // The workbook is shown only after all cells are filled.
-            excelApp.Visible = true;
+                // Index 0 in both dimensions is headers and names, so answers start at 1. They are
+                // written at row k + 2 + rowBound and column j + 2, which keeps them aligned with the
+                // header columns.
+                for (int k = 1; k < resultTable.RowCount; k++)
+                {
+                    for (int j = 1; j < resultTable.ColumnCount; j++)
+                    {
+                        var cell = resultTable[k][j];
+                        if (cell != null)
+                        {
+
+                            var Rng = worksheet.Cells[k + 2 + rowBound, j + 2];
+                            Rng.Value2 = cell.Value.ToString();
+                            Rng.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                            Rng.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin, Excel.XlColorIndex.xlColorIndexAutomatic, 1);
+                            if (cell.ColorBrush != null)
+                            {
+                                // Only the wrong-answer and right-answer brushes are mapped to fills.
+                                // Cells with any other brush stay uncoloured.
+                                if (cell.ColorBrush.ToString() == GroupReportGrid.GetBrushFalseAnswer.ToString())
+                                    Rng.Interior.Color = Excel.XlRgbColor.rgbRed;
+                                else if (cell.ColorBrush.ToString() == GroupReportGrid.GetBrushTrueAnswer.ToString())
+                                    Rng.Interior.Color = Excel.XlRgbColor.rgbGreen;
+                            }
+                            Rng.EntireColumn.AutoFit();
+                        }
+                    }
+                }
+
+                // The workbook is shown only after all cells are filled.
+                excelApp.Visible = true;
+            }
+            catch
+            {
+                // A failed export must not leave a hidden Excel behind: the unsaved workbook is
+                // dropped without a prompt and Excel quits (both reached late-bound).
+                dynamic app = excelApp;
+                app.DisplayAlerts = false;
+                app.Quit();
+                Marshal.ReleaseComObject(excelApp);
+                throw;
+            }
 
             MsgWindow.Show(Application.Current.MainWindow, "Экспорт в MS Excel успешно завершен.", "", EMsgWindowType.Informaton);
         }
@@ -435,7 +447,8 @@ namespace Dorleria.IA_Testing.Reports
                     if (columnCount <= 5)
                     {
                         // Tables of five columns or fewer are built with three rows fewer than the
-                        // result table.
+                        // result table: such a last table holds only the time and count columns,
+                        // whose three total rows are blank.
                         tableRowCount -= 3;
                     }
 
@@ -462,7 +475,7 @@ namespace Dorleria.IA_Testing.Reports
                     {
                         for (int j = 3; j <= tableRowCount + 1; j++)
                         {
-                            exTable[j - 2, i - 2].AddParagraph(resultTable[j - 2][k].Value.ToString());
+                            exTable[j - 2, i - 2].AddParagraph(Convert.ToString(resultTable[j - 2][k]?.Value));
                         }
                         k++;
                     }
@@ -560,7 +573,7 @@ namespace Dorleria.IA_Testing.Reports
             dynamic testInfo = (dynamic)cbTests.SelectedItem;
             Ticket ticket = (Ticket)testInfo.Ticket;
             DateTime dt = testInfo.TestDt;
-            var tresults = m_testResultService.Where(t => t.TestDt == dt).ToList();
+            var tresults = m_testResultService.Where(t => t.TestDt == dt && t.Student.Group.Id == m_group.Id).ToList();
             var Answers = new Dictionary<Guid, List<PersonAnswer>>();
             // AttemptNumber is zero-based, so the attempt count per student is the maximum number
             // plus one. For example, attempts 0, 1 and 2 give 3 passes of the loop below.
