@@ -18,8 +18,7 @@ namespace Dorleria.IA_Testing
 
         /// <summary>
         /// If this window was opened from a MonolitiCategory owner, that owner is closed as well.
-        /// The owner is then re-enabled as MainWindow, a cast that throws if the owner is of any
-        /// other type or null.
+        /// A MainWindow owner is re-enabled.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
@@ -33,7 +32,10 @@ namespace Dorleria.IA_Testing
                     monoWindow.Close();
                 }
             }
-            ((MainWindow)(Owner)).IsEnabled = true;
+            if (Owner is MainWindow mainWindow)
+            {
+                mainWindow.IsEnabled = true;
+            }
         }
         /// <summary>
         /// Автоматически меняет заголовок окна при загрузке категории

@@ -128,13 +128,16 @@ namespace Dorleria.IA_Testing
             m_panelTimer.Enabled = true;
             topHeight.Height = new GridLength(0);
 
-            // Any exception from the initial database load is swallowed, so the window still opens
+            // Any exception from the initial database load is reported, and the window still opens
             // with empty lists.
             try
             {
                 LoadDb();
             }
-            catch {}
+            catch (Exception ex)
+            {
+                MsgWindow.Show(this, ex.Message, "", EMsgWindowType.Informaton);
+            }
         }
 
         #endregion main window_events
@@ -575,7 +578,7 @@ namespace Dorleria.IA_Testing
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            Process process = new Process();
+            using Process process = new Process();
             try
             {
                 process.StartInfo.UseShellExecute = true;

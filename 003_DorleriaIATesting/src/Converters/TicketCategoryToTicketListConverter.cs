@@ -26,7 +26,7 @@ namespace Dorleria.IA_Testing.Converters
                     && t.IsReadOnly == (parameter as bool?).GetValueOrDefault(true)
                     && (t.InstructorsId == ClientContext.CurrentInstructorId || t.InstructorsId == null)), null);
             }
-            return m_catalogizer.GetTicketListAsync((value as CatalogGroup).StableId);
+            return value is CatalogGroup group ? m_catalogizer.GetTicketListAsync(group.StableId) : null;
         }
     }
 }

@@ -69,13 +69,16 @@ namespace Dorleria.IA_Testing.Groups_processing
             // Fills the [Dependency] service properties below. They are null until this call.
             this.BuildUp();
 
-            // Load failures are swallowed. CanSave then stays false and the create button stays
+            // Load failures are reported. CanSave then stays false and the create button stays
             // disabled.
             try
             {
                 LoadCategories();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MsgWindow.Show(Application.Current.MainWindow, ex.Message, "", EMsgWindowType.Informaton);
+            }
         }
 
         [Dependency][PublicAPI] public ITicketCategoryService TicketCategoryService { get; set; }
@@ -170,7 +173,7 @@ namespace Dorleria.IA_Testing.Groups_processing
             var newGroup = new Group
             {
                 Id = Guid.NewGuid(),
-                Name = groupNameBox.Text,
+                Name = groupNameBox.Text.Trim(),
                 FromDate = fromBox.SelectedDate,
                 ToDate = toBox.SelectedDate,
                 Created = DateTime.Now,

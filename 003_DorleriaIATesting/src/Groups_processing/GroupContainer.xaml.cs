@@ -22,14 +22,16 @@ namespace Dorleria.IA_Testing.Groups_processing
 			this.BuildUp();
 			this.InitializeComponent();
 
-			// Category loading errors are swallowed so the control still builds; the combo box is
-			// then left empty.
+			// Category loading errors are reported and the control still builds; the combo box is
+			// then left empty. The message waits for the list's layout, which builds this row and
+			// lets no dialog open.
 			try
 			{
 				this.LoadCategories();
 			}
-			catch
+			catch (Exception ex)
 			{
+				this.Dispatcher.BeginInvoke(new Action(() => MsgWindow.Show(Application.Current.MainWindow, ex.Message, "", EMsgWindowType.Informaton)));
 			}
 		}
 
@@ -96,6 +98,11 @@ namespace Dorleria.IA_Testing.Groups_processing
 			}
 
 			var selectedCategory = this.cbCategories.SelectedItem as TicketCategory;
+			if (selectedCategory == null)
+			{
+				MsgWindow.Show(Application.Current.MainWindow, "Выберите категорию группы.", "", EMsgWindowType.Informaton);
+				return;
+			}
 			var curGroup = (Group)this.DataContext;
 
 			// Only another group with the same name and category blocks the save; the group being
