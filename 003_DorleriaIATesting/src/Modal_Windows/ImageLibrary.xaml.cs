@@ -49,14 +49,9 @@ namespace Dorleria.IA_Testing.Modal_Windows
             m_imageLoader.WorkerSupportsCancellation = true;
             m_imageLoader.DoWork += imageLoader_DoWork;
             m_imageLoader.RunWorkerCompleted += imageLoader_RunWorkerCompleted;
-            try
-            {
-                // Blocking Wait on the UI thread; any failure while loading themes leaves the
-                // topic list empty without notice.
-                LoadDbAsync().Wait();
-            }
-            catch
-            { }
+            // Not waited on: the theme fetch may resume on this UI thread, which a blocking wait
+            // would hold for good. LoadDbAsync reports a failure and leaves the topic list empty.
+            _ = LoadDbAsync();
             imagesView.SelectionMode = SelectionMode.Multiple;
         }
         [Dependency]
@@ -96,11 +91,19 @@ namespace Dorleria.IA_Testing.Modal_Windows
 
         private async Task LoadDbAsync()
         {
-            var subjectData = await ImageFacade.GetImageThemeListAsync();
-            if (!(subjectData?.Count > 0))
-                return;
+            try
+            {
+                var subjectData = await ImageFacade.GetImageThemeListAsync();
+                if (!(subjectData?.Count > 0))
+                    return;
 
-            subjectData.ForEach(x => FormSubjectList.Add(x));
+                subjectData.ForEach(x => FormSubjectList.Add(x));
+            }
+            catch (Exception ex)
+            {
+                // No owner given: the main window may still be under construction, and unshown.
+                MsgWindow.Show(ex.Message, "", EMsgWindowType.Informaton);
+            }
         }
 
         private void InitializeAdditionalResources()
@@ -132,8 +135,8 @@ namespace Dorleria.IA_Testing.Modal_Windows
             // and the list may not match the newly selected theme.
             if (m_imageLoader.IsBusy) { return; }
 
-            // The control stays disabled until RunWorkerCompleted re-enables it; a throw in DoWork
-            // makes e.Result throw there, so IsEnabled is never restored.
+            // The control stays disabled until RunWorkerCompleted re-enables it, which it does
+            // after a throw in DoWork too.
             IsEnabled = false;
             imagesView.Items.Clear();
 
@@ -152,7 +155,11 @@ namespace Dorleria.IA_Testing.Modal_Windows
         private void imageLoader_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             Cursor = Cursors.Arrow;
-            ((List<byte[]>)e.Result).ForEach(x => imagesView.Items.Add(x));
+            // A throw in DoWork makes e.Result throw, so the error is shown instead.
+            if (e.Error != null)
+                MsgWindow.Show(Application.Current.MainWindow, e.Error.Message, "", EMsgWindowType.Informaton);
+            else
+                ((List<byte[]>)e.Result).ForEach(x => imagesView.Items.Add(x));
 
             imageDefault.Visibility = imagesView.Items.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
             IsEnabled = true;
@@ -279,8 +286,8 @@ namespace Dorleria.IA_Testing.Modal_Windows
             Int32 height = (int)(bi.PixelHeight / ratio);
             Int32 width = (int)(bi.PixelWidth / ratio);
             // The file is decoded a second time here to make the thumbnail.
-            var sourceImage = System.Drawing.Image.FromFile(fileName);
-            var newImage = sourceImage.GetThumbnailImage(width, height, () => false, IntPtr.Zero);
+            using var sourceImage = System.Drawing.Image.FromFile(fileName);
+            using var newImage = sourceImage.GetThumbnailImage(width, height, () => false, IntPtr.Zero);
             using MemoryStream memstream = new MemoryStream();
             newImage.Save(memstream, System.Drawing.Imaging.ImageFormat.Jpeg);
             imageToDb.SmallImage = memstream.ToArray();

@@ -111,7 +111,9 @@ namespace Dorleria.IA_Testing.Modal_Windows
 
         public static void Close()
         {
-            ((Window)s_wnd)?.Close();
+            // Marshalled like Show, since a worker thread that showed the progress window may
+            // close it too.
+            Application.Current.Dispatcher.Invoke(() => ((Window)s_wnd)?.Close());
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -47,10 +47,10 @@ namespace Dorleria.IA_Testing.Modal_Windows
 		private int m_selectedIndex = -1;
 
 		/// <summary>
-		/// Static, so the last question list's ScrollViewer is shared by every instance of the
-		/// form; it stays null until the question list has scrolled once.
+		/// This form's question list ScrollViewer; it stays null until the question list has
+		/// scrolled once.
 		/// </summary>
-		private static ScrollViewer? s_scvComboBox;
+		private ScrollViewer? m_scvComboBox;
 
 		private const int CustomTicketTypeIndex = 1;
 
@@ -124,7 +124,7 @@ namespace Dorleria.IA_Testing.Modal_Windows
             cbQuestions.ItemsSource = (await QuestionFacade.GetQuestionListByTicketIdAsync(ticket.Id, cbTicketType.SelectedIndex == CustomTicketTypeIndex));		
             // Brings a reused question dropdown back to the top so a new ticket's list does not
             // open mid-scroll.
-            s_scvComboBox?.ScrollToHome();
+            m_scvComboBox?.ScrollToHome();
         }
 
         private void BtnOk_Click(object sender, RoutedEventArgs e)
@@ -199,7 +199,7 @@ namespace Dorleria.IA_Testing.Modal_Windows
 		{
 			// ScrollChanged bubbles from the dropdown's inner ScrollViewer, which is captured here
 			// for the later ScrollToHome.
-			s_scvComboBox = e.OriginalSource as ScrollViewer;
+			m_scvComboBox = e.OriginalSource as ScrollViewer;
 		}
 	}
 }
