@@ -155,7 +155,8 @@ public class RCController
 	public void Connect()
 	{
 		// Connecting runs on the thread pool because it loops with one-second pauses until a
-		// device is found or watching is stopped.
+		// device is found or watching is stopped. A Disconnect before left the stop flag set.
+		s_stopWatchingPort = false;
 		ThreadPool.QueueUserWorkItem( state => TryConnect() );
 	}
 
@@ -183,7 +184,10 @@ public class RCController
 				{
 				}
 			}
+			m_votumPorts.Clear();
+			IsInitialized = false;
 		}
+		ExecuteOnPortStateChange( ERCControllerState.Close );
 	}
 
 	private bool Open( string portName )
@@ -269,6 +273,9 @@ public class RCController
 		// messages.
 		lock ( m_buf )
 		{
+			// A message is three bytes; with fewer received the rest raise the event again.
+			if ( ( ( ExSerialPort )sender ).BytesToRead < 3 )
+				return;
 			( ( ExSerialPort )sender ).Read( m_buf, 0, 3 );
 			ProcessVotumData( m_buf, out recId, out rcId, out keyCode );
 		}
@@ -401,11 +408,12 @@ public class RCController
 	private bool ConnectUsingComPort()
 	{
 		var votType = string.Empty;
+		RegistryKey registryKey = null;
 		try
 		{
 			//Проверяем тип сборки по Вотуму
 			//Полный
-			var registryKey = Registry.CurrentUser.OpenSubKey( @"Software\Votum" );
+			registryKey = Registry.CurrentUser.OpenSubKey( @"Software\Votum" );
 			if ( registryKey != null )
 			{
 				// Случай когда установлен полный комплекс
@@ -429,6 +437,7 @@ public class RCController
 					}
 					if ( votType == string.Empty )
 					{
+						registryKey.Dispose();
 						registryKey = Registry.LocalMachine.OpenSubKey( @"HARDWARE\DEVICEMAP\SERIALCOMM" );
 						votType = registryKey != null ? 
 							registryKey.GetValue( @"\Device\slabser0" ).ToString() : string.Empty;
@@ -440,6 +449,10 @@ public class RCController
 		{
 			// Any registry failure is treated as no port found, so the connect loop tries again.
 			votType = string.Empty;
+		}
+		finally
+		{
+			registryKey?.Dispose();
 		}
 
 		return votType != string.Empty && Open( votType );
