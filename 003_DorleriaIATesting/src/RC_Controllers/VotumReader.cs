@@ -25,6 +25,7 @@ public static class VotumReader
 	private static string s_votumRcRemoteProductId = "pid_0114";
 	private static string s_votumRemoteProductId = "pid_80a6";
 	private static EventHandler s_inputReadHandler;
+	private static readonly RemoteCommandWatcher s_cmdWatcher = new RemoteCommandWatcher();
 
 	/// <summary>
 	/// Tried in this order; the first product id that connects decides which handler parses
@@ -201,9 +202,8 @@ public static class VotumReader
 		if ( pack.MessageId != EThidMessageId.HidRemoteData )
 			return;
 
-		// A fresh watcher is created on every packet, so any state it keeps does not carry over
-		// between packets.
-		var cmdWatcher = new RemoteCommandWatcher();
+		// One watcher follows all packets, so the state it keeps carries over between them.
+		var cmdWatcher = s_cmdWatcher;
 		cmdWatcher.Tick( pack.MsgIndex, pack.TransmitRetry, pack.RemoteId );
 
 		if ( cmdWatcher.IsNewMessageReached( pack.RemoteId ) )
