@@ -153,6 +153,7 @@ namespace Dorleria.IA_Testing.Modal_Windows
                     reg.Person.IsRegistered = false;
                 }
             }
+            RegisteredItemsCount = 0;
 
 		    RegistrationInfo ri = (RegistrationInfo) this.Resources["registrationInfo"];
             ri.Clear();
@@ -289,6 +290,7 @@ namespace Dorleria.IA_Testing.Modal_Windows
                     reg.Rcid = -1;
 					reg.Person.IsRegistered = false;
                     person.Rcid = rcId;
+                    person.Person.IsRegistered = true;
 					ChangeRegistrationFor(person);
                     RevokeRegistrationFor(reg);
 				}
@@ -315,13 +317,14 @@ namespace Dorleria.IA_Testing.Modal_Windows
 				if (ri[i].Person.Code == preg.Person.Code)
 				{
 					ri[i] = preg;                    
+					RegisteredItemsCount++;
 				}
 			}
 		}
 
 		/// <summary>
 		/// The count goes down once for each matching row, mirroring the increments made per added
-		/// row.
+		/// or bound row.
 		/// </summary>
 		private void RevokeRegistrationFor(RCPersonRegistration preg)
 		{
