@@ -53,10 +53,11 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls
 
             try
             {
-                // The constructor blocks on Wait(), and any exception from loading is swallowed,
-                // so the view still opens with empty lists.
+                // The constructor does not wait for the tickets: blocking the UI thread would hang
+                // an await that resumes on it. Any exception from loading is swallowed, so the
+                // view still opens with empty lists.
                 LoadData();
-                UpdateTicketsAsync().Wait();
+                _ = UpdateTicketsAsync();
             }
             catch
             {
@@ -188,7 +189,13 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls
 
             // cbTicketsType index 0 means standard tickets, and any other index means user
             // tickets. The same rule applies at 596.
-            var questions = await this.QuestionFacade.GetQuestionListByTicketIdAsync(((Ticket)lvTickets.SelectedItem).Id, cbTicketsType.SelectedIndex != 0);
+            var ticket = (Ticket)lvTickets.SelectedItem;
+            var questions = await this.QuestionFacade.GetQuestionListByTicketIdAsync(ticket.Id, cbTicketsType.SelectedIndex != 0);
+            // Another ticket chosen meanwhile shows its own questions, not these.
+            if (!ReferenceEquals(lvTickets.SelectedItem, ticket))
+            {
+                return;
+            }
             this.QuestionCollection = new ObservableCollection<Question>(questions);
 
             // The first item is read from lvQuestions after the binding picks up the new
@@ -612,7 +619,10 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls
             {
                 var canChangeMode = state == Input.EInputType.Rc;
                 this.byAnswersBox.Content = canChangeMode ? ByAnswersBoxRcContent : ByAnswersBoxKeyboardContent;
-                rcRegistrationButton.IsEnabled = canChangeMode;
+                // Group mode needs a chosen group with students, as in
+                // groupSelectionBox_SelectionChanged.
+                rcRegistrationButton.IsEnabled = canChangeMode && (groupSelectionButton.IsChecked != true
+                    || groupSelectionBox.SelectedItem is Group group && StudentService.SelectByGroupId(group.Id).Count > 0);
             });
         }
 	}

@@ -26,6 +26,12 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
         private bool m_attachedToKeyboard;
 
         /// <summary>
+        /// The window the key handler was attached to. Once unloaded, the control is no longer in
+        /// it, so GetWindow cannot find it again.
+        /// </summary>
+        private Window m_keyboardWindow;
+
+        /// <summary>
         /// Participants in the order they started. The last entry is the one currently answering
         /// and is exposed as CurrentStudent.
         /// </summary>
@@ -142,6 +148,7 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
             // The control must already be inside a window here. GetWindow returns null otherwise.
             var parentWindow = Window.GetWindow(this);
             parentWindow.PreviewKeyDown += OnPreviewKeyDown;
+            m_keyboardWindow = parentWindow;
             m_attachedToKeyboard = true;
         }
 
@@ -170,8 +177,12 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
         /// </summary>
         private void DetachFromKeyboard()
         {
-            var parentWindow = Window.GetWindow(this);
-            parentWindow.PreviewKeyDown -= OnPreviewKeyDown;
+            var parentWindow = m_keyboardWindow;
+            if (parentWindow != null)
+            {
+                parentWindow.PreviewKeyDown -= OnPreviewKeyDown;
+            }
+            m_keyboardWindow = null;
             m_attachedToKeyboard = false;
         }
 

@@ -676,11 +676,11 @@ namespace Dorleria.IA_Testing.Lesson_processing.Controls.Testing
 				foreach (var testReslultToInsert in testResultsToInsert)
 					TestResultService.Insert(testReslultToInsert, saveAutomatically: false);
 
-				// Only the last attempt per person is flagged as saved, and this happens before
+				// Every attempt of every person is flagged as saved, and this happens before
 				// commit. If the commit fails the flags stay set and the exception is rethrown
 				// after rollback.
-				foreach (var value in m_questionAnswersSet.SelectMany(q => q.QuestionAnswers).Select(a => a.Value))
-					value.Last().IsSaved = true;
+				foreach (var answer in m_questionAnswersSet.SelectMany(q => q.QuestionAnswers).SelectMany(a => a.Value))
+					answer.IsSaved = true;
 
 				transactionProvider.CommitTransaction();
 			} catch (Exception e) {
