@@ -220,14 +220,20 @@ namespace Dorleria.NetExam.Infrastructure.IoC
                     .ForMember(dest => dest.ImageId, opt => opt.MapFrom(src => src.ImageId))
                     .ReverseMap();
 
-                // CorrectAnswer is copied from the OrdinalNumber of the first answer flagged
-                // correct, so its base is whatever the stored answers use. Only the first flagged
-                // answer counts if several are flagged. The catalog form keeps just the answer
-                // texts, in the order the Answers collection yields them.
+                // The catalog form is a record built through its constructor, so each parameter
+                // without a same-named source member is given here. A stored record has one id,
+                // which stands for its stable id too. CorrectAnswer is the 0-based OrdinalNumber
+                // of the first answer flagged correct, plus one, as the catalog counts from 1; 0
+                // when none is flagged. Only the first flagged answer counts if several are
+                // flagged. The catalog form keeps just the answer texts, in the order the Answers
+                // collection yields them.
                 cfg.CreateMap<Entities.Question, CatalogQuestion>()
-                    .ForMember(dest => dest.Answers, opt => opt.MapFrom(src => src.Answers.Select(a => a.Text).ToList()))
-                    .ForMember(dest => dest.CorrectAnswer, opt => opt.MapFrom(src => src.Answers.FirstOrDefault(a => a.IsCorrect).OrdinalNumber))
-                    .ForMember(dest => dest.Comment, opt => opt.MapFrom(src => src.Comments));
+                    .ForCtorParam("StableId", opt => opt.MapFrom(src => src.Id))
+                    .ForCtorParam("ImageInfoId", opt => opt.MapFrom(src => src.ImageId))
+                    .ForCtorParam("ImageInfoStableId", opt => opt.MapFrom(src => src.ImageId))
+                    .ForCtorParam("Answers", opt => opt.MapFrom(src => src.Answers.Select(a => a.Text).ToList()))
+                    .ForCtorParam("CorrectAnswer", opt => opt.MapFrom(src => src.Answers.FirstOrDefault(a => a.IsCorrect).OrdinalNumber + 1))
+                    .ForCtorParam("Comment", opt => opt.MapFrom(src => src.Comments));
 
                 // Every mapping run creates answers with fresh Guid ids, so mapping the same
                 // question twice never reuses answer ids. Answers take the question's Id as

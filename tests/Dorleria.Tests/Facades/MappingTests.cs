@@ -65,5 +65,20 @@ namespace Dorleria.Tests.Facades
             var theme = m_mapper.Map<Theme>(new CatalogLeafGroup(Id: imageId, Name: "1. Общие"));
             Assert.Equal((imageId, "1. Общие"), (theme.Id, theme.Name));
         }
+
+        [Fact]
+        public void StoredQuestionKeepsItsRightAnswerInCatalogForm()
+        {
+            // A stored question numbers its answers from 0; the catalog counts the right one from 1.
+            var stored = new Entities.Question { Id = Guid.NewGuid(), Text = "Q", Answers = new List<Entities.Answer>
+            {
+                new Entities.Answer { Text = "a", OrdinalNumber = 0, IsCorrect = true }, new Entities.Answer { Text = "b", OrdinalNumber = 1 }
+            } };
+
+            var catalogQuestion = m_mapper.Map<CatalogQuestion>(stored);
+
+            Assert.Equal((stored.Id, "Q", 1), (catalogQuestion.Id, catalogQuestion.Text, catalogQuestion.CorrectAnswer));
+            Assert.Equal(new[] { true, false }, m_mapper.Map<Question>(catalogQuestion).Answers.Select(x => x.IsCorrect));
+        }
     }
 }

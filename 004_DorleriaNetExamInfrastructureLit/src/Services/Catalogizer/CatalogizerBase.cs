@@ -448,7 +448,7 @@ namespace Dorleria.NetExam.Infrastructure.LiteDB.Services.Catalogizer
                 InitializeThemeData(category, themeStableId);
             }
 
-            var ticketGroupStableIdList = (from @group in await GetGroupsByStableIdListAsync(category.ChildGroups) where !ReferenceEquals(@group.ChildGroups, null) select @group.ChildLeafGroups)
+            var ticketGroupStableIdList = (from @group in await GetGroupsByStableIdListAsync(category.ChildGroups) where !ReferenceEquals(@group.ChildLeafGroups, null) select @group.ChildLeafGroups)
                 .SelectMany(_ => _)
                 .ToArray();
 
