@@ -89,7 +89,7 @@ namespace Dorleria.IA_Testing.Authentication
             var instructor = (Instructor)newInstructorControl.DataContext;
             if (instructor.Id != Guid.Empty)
             {
-                instructor.Password = newInstructorControl.passwordBox.Password;
+                instructor.Password = InstructorPassword.Store(instructor.Password, newInstructorControl.passwordBox.Password);
                 InstructorService.SaveChanges();
                 UpdateItemsSource();
                 return;
@@ -97,7 +97,7 @@ namespace Dorleria.IA_Testing.Authentication
             try
             {
                 instructor.Id = Guid.NewGuid();
-                instructor.Password = newInstructorControl.passwordBox.Password;
+                instructor.Password = InstructorPassword.Hash(newInstructorControl.passwordBox.Password);
                 InstructorService.Insert(instructor, true);
                 UpdateItemsSource();
             }
@@ -111,10 +111,14 @@ namespace Dorleria.IA_Testing.Authentication
         {
             if (InstructorsListView.SelectedItem is Instructor instructor)
             {
-                if (instructor.Password == CurrentPasw)
+                // A saved password comes back into the box as it is stored.
+                if (InstructorPassword.Matches(instructor.Password, CurrentPasw) || instructor.SavePassword == 1 && instructor.Password == CurrentPasw)
                 {
                     ClientContext.CurrentInstructorId = instructor.Id;
                     Visibility = Visibility.Collapsed;
+                    // A plain password of an older database is stored hashed from now on.
+                    if (!InstructorPassword.IsHashed(instructor.Password))
+                        instructor.Password = InstructorPassword.Hash(CurrentPasw);
                     InstructorService.SaveChanges();
                     ExecuteOnSuccess();
                     return;

@@ -37,13 +37,14 @@ namespace Dorleria.IA_Testing.ViewModels
             m_createUser = new LambdaCommand((o) =>
                                             {
                                                 var viewModel = o as AuthViewModel;
+                                                viewModel.Password = InstructorPassword.Hash(viewModel.Password);
                                                 m_instructorService.Insert(viewModel, saveAutomatically: true);
                                                 m_authViewModels.Add(viewModel);
                                             }, (o) => o as AuthViewModel is AuthViewModel x && !Users.Contains(x));
 
             m_authentificate = new LambdaCommand((o) =>
                                             {
-                                                IsAuthentificated = SelectedUser is AuthViewModel x && x.Password == x.SpecifiedPassword;
+                                                IsAuthentificated = SelectedUser is AuthViewModel x && InstructorPassword.Matches(x.Password, x.SpecifiedPassword);
                                                 OnPropertyChanged(() => IsAuthentificated);
                                             });
         }
