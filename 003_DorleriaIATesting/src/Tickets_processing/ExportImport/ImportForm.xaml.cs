@@ -61,9 +61,10 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
         {
             var tmpTickets = tickets.Where(t => t.UseAnalogName);
 
-            // Returns true when duplicates exist. Each name is counted against all others, so for
-            // "A", "A", "B" the counts are 2, 2, 1 and the result is true.
-            var result = tmpTickets.Select(t => new { name = t.AnalogName, count = tmpTickets.Count(tt => tt.AnalogName == t.AnalogName) })
+            // Returns true when duplicates exist. Each trimmed name, as the import stores it, is
+            // counted against all others, so for "A", "A ", "B" the counts are 2, 2, 1 and the
+            // result is true.
+            var result = tmpTickets.Select(t => new { name = t.AnalogName, count = tmpTickets.Count(tt => tt.AnalogName.Trim() == t.AnalogName.Trim()) })
                 .Any(r => r.count > 1);
 
             return result;
@@ -107,7 +108,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
             }
 
             // Runs after the per-ticket checks and covers every ticked ticket with UseAnalogName
-            // set, not only clashing ones. The names are compared untrimmed here.
+            // set, not only clashing ones.
             if (IsCurrectAnlogNames(tickets))
             {
                 MsgWindow.Show(this, "Вы ввели повторяющиеся альтернативные имена.", "", EMsgWindowType.Informaton);

@@ -245,11 +245,14 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
 
                     ImportQuestions(dataSet, curTicketRow, newTicket, imagesSkipped);
                     TicketService.Insert(newTicket, false);
+                    // Written inside the transaction, so the next test's image lookup finds the
+                    // images this one added.
+                    TicketService.UnitOfWork.Database.SaveChanges();
                 }
 
                 QuestionService.UnitOfWork.Database.AutoDetectChangesEnabled = buffAutoDetectChangesEnabled;
-                // Changes made with saving deferred (the false arguments) are written here, once
-                // every checked test is in place; when one fails, Import rolls them all back.
+                // The transaction is committed here, once every checked test is in place; when
+                // one fails, Import rolls them all back.
                 TicketService.UnitOfWork.CommitTransaction();
             }
             finally
@@ -323,14 +326,14 @@ namespace Dorleria.IA_Testing.Tickets_processing.ExportImport
                         };
                         imagesToInsert.Add(newImage);
                         newQuestion.Image = newImage;
+                        imagesCache[newImage.Name] = newImage;
                     } 
                 }
                 // ImageId is set from the image, or to null when it was skipped, so the key and
                 // the navigation property agree.
                 newQuestion.ImageId = newQuestion.Image.Return(x => (Guid?)x.Id);
-                // At most one new image is inserted per question. A later question in the same
-                // ticket that uses the same new name will not find it in the cache built before
-                // the loop, so it creates a second image.
+                // At most one new image is inserted per question. It joins the cache, so a later
+                // question in the same ticket that uses the same new name takes it.
                 ImagesService.BatchInsert(imagesToInsert, false);
             }
         }
