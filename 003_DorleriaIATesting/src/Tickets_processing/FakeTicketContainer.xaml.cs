@@ -36,15 +36,15 @@ namespace Dorleria.IA_Testing.Tickets_processing
             // any XAML binding can fire the SelectedCategory callback.
             this.BuildUp();
             InitializeComponent();
-            // A failing catalogue load is swallowed, leaving the control with an empty category
+            // A failing catalogue load is reported, leaving the control with an empty category
             // list rather than failing construction.
             try
             {
                 LoadDb();
             }
-            catch
+            catch (Exception e)
             {
-                // ignored
+                MsgWindow.Show(e.Message);
             }
         }
 

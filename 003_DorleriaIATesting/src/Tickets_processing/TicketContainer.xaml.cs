@@ -94,7 +94,8 @@ namespace Dorleria.IA_Testing.Tickets_processing
 
         private void BtnSave_Click(object sender, RoutedEventArgs e)
         {
-            string selectedCategory = (categoryBox.SelectedItem as TransportCategoryPack).Name;
+            // With no pack selected, as when none matches the ticket's category, that category stays.
+            string selectedCategory = (categoryBox.SelectedItem as TransportCategoryPack)?.Name ?? Ticket.TicketCategory?.Name;
 
             // A match on the ticket being edited is excluded so saving without renaming is not
             // refused.

@@ -83,6 +83,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 			Visibility = Visibility.Hidden;
 			imageLibraryBox.IsImageSelected = false;
 			m_delAnswerList.Clear();
+			m_undoCopy?.Invoke();
 			ResetDataContext();
 		}
 
@@ -93,6 +94,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 			// the entity, which throws away any edits not yet pushed.
 			if (DataContext == null || m_ignoreDataContextChange) return;
 			if (!(DataContext is Question)) return;
+			m_undoCopy = null;
 			// The question's own picture counts as chosen, so closing the library unused keeps it.
 			NewSelectedImageId = ((Question)DataContext).ImageId ?? Guid.Empty;
 			m_bindingAnswers.Clear();
@@ -373,6 +375,10 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 
 			if (thisQuestion == null) return;
 
+			// Cancel puts back what the copy overwrites; after a second copy, what the first found.
+			var old = (thisQuestion.Text, thisQuestion.Comments, thisQuestion.ImageId, thisQuestion.Image, thisQuestion.IsReadOnly, thisQuestion.IsArchive);
+			m_undoCopy ??= () => (thisQuestion.Text, thisQuestion.Comments, thisQuestion.ImageId, thisQuestion.Image, thisQuestion.IsReadOnly, thisQuestion.IsArchive) = old;
+
 			thisQuestion.Text = selQuestion.Text;
 			thisQuestion.Comments = selQuestion.Comments;
 			thisQuestion.ImageId = selQuestion.ImageId;
@@ -436,6 +442,7 @@ namespace Dorleria.IA_Testing.Tickets_processing.Questions_processing
 		}
 
 		private bool m_ignoreDataContextChange;
+		private Action m_undoCopy;
 		private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
 			if ((bool)e.NewValue)
