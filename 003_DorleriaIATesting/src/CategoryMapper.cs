@@ -132,6 +132,15 @@ namespace Dorleria.IA_Testing
                 return result;
             }
 
+            // An id not yet cached is looked up; an unknown id gives null.
+            result = m_ticketCategoryService.Get(id)?.Name;
+            if (result == null)
+            {
+                return null;
+            }
+
+            result = GetLocalizableName(result);
+
             lock (m_mapping)
             {
                 m_mapping[result] = id;
