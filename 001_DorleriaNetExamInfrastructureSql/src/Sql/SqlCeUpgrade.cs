@@ -94,12 +94,12 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 		/// <returns></returns>
 		static ISqlEngine FindSQlCeAssembly(string dbPath, SQLCEVersion version)
 		{
-			// Auto chooses the engine from the file header: a value of 0 selects 3.5 and 1 selects
-			// 4.0.
+			// Auto chooses the engine from the header of the connection string's file: a value of 0
+			// selects 3.5 and 1 selects 4.0.
 			bool? isDbV30 = null;
 			if (version == SQLCEVersion.Auto)
 			{
-				isDbV30 = IsDbVersion30(dbPath);
+				isDbV30 = IsDbVersion30((string)new SqlCeConnectionStringBuilder(dbPath)["Data Source"]);
 				version = isDbV30.Value ? SQLCEVersion.SQLCE35 : SQLCEVersion.SQLCE40;
 			}
 			try

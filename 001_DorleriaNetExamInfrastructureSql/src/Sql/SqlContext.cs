@@ -39,11 +39,13 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 
 		/// <summary>
 		/// A connection passed in is opened here if needed. Because reusableConnection defaults to
-		/// true, it is left open for its owner when the context is disposed.
+		/// true, it is left open for its owner when the context is disposed. As with
+		/// automaticRollback below, Dispose rolls back what a transactioned context did not commit.
 		/// </summary>
 		public SqlContext(IDbConnection connection, bool transactioned = false, bool reusableConnection = true)
 		{
 			_reusableConnection = reusableConnection;
+			_automaticRollback = transactioned;
 			if (connection.State != ConnectionState.Open) connection.Open();
 			_connection = connection;
 			if (transactioned)
@@ -125,7 +127,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 			Func<IDbCommand, object, TResult> executor = ExecuteScalarInternal<TResult>;
 			// defaultValue is passed twice. It is the fallback when the call fails with
 			// throwOnSqlError off, and it is the state that ExecuteScalarInternal returns when the
-			// scalar is DBNull.
+			// scalar is DBNull or no row is found.
 			return InvokeSql(query, args, executor, defaultValue, throwOnSqlError, transaction, defaultValue);
 		}
 
@@ -209,7 +211,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 		/// <summary>
 		/// Maps each row onto a new T by matching column names to property names, ignoring case.
 		/// Each type's setter table is built once and kept in static caches that all contexts
-		/// share. DBNull becomes the default of the property type, for example 0 for int and null
+		/// share, under a lock. DBNull becomes the default of the property type, for example 0 for int and null
 		/// for string.
 		/// </summary>
 		[DebuggerStepThrough]
@@ -217,13 +219,16 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 		{
 			Dictionary<string, Action<object, object>> setterCache;
 			Dictionary<string, Type> typeCaches;
-			if (!_entityProcessors.TryGetValue(typeof(T), out setterCache))
+			lock (_entityProcessors)
 			{
-				setterCache = InitializeSettersCache<T>(out typeCaches);
-				_entityProcessors[typeof(T)] = setterCache;
-				_entityFieldTypes[typeof(T)] = typeCaches;
+				if (!_entityProcessors.TryGetValue(typeof(T), out setterCache))
+				{
+					setterCache = InitializeSettersCache<T>(out typeCaches);
+					_entityProcessors[typeof(T)] = setterCache;
+					_entityFieldTypes[typeof(T)] = typeCaches;
+				}
+				else typeCaches = _entityFieldTypes[typeof(T)];
 			}
-			else typeCaches = _entityFieldTypes[typeof(T)];
 			var records = GetDataRecords(query, throwOnSqlError, transaction, args);
 			try
 			{
@@ -449,21 +454,31 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 
 		/// <summary>
 		/// The reader outlives the command that created it. It is tracked only by weak reference so
-		/// Commit and Rollback can close it first; disposing it remains the caller's job.
+		/// Commit and Rollback can close it first; disposing it remains the caller's job. A failed
+		/// query yields null when throwOnSqlError is false.
 		/// </summary>
 		[DebuggerStepThrough]
 		public IDataReader GetDataReader(string query, bool throwOnSqlError, IDbTransaction transaction, params object[] args)
 		{
 			EnsureNotDisposed();
-			var conn = _connection;
-			if (conn.State == ConnectionState.Closed) conn.Open();
-			using (var cmd = conn.CreateCommand())
+			try
 			{
-				InitializeQuery(cmd, transaction, query, args);
-				var reader = cmd.ExecuteReader();
-				_readers.Add(new WeakReference(reader));
-				return reader;
+				var conn = _connection;
+				if (conn.State == ConnectionState.Closed) conn.Open();
+				using (var cmd = conn.CreateCommand())
+				{
+					InitializeQuery(cmd, transaction, query, args);
+					var reader = cmd.ExecuteReader();
+					_readers.Add(new WeakReference(reader));
+					return reader;
+				}
 			}
+			catch
+			{
+				if (throwOnSqlError) throw;
+			}
+
+			return null;
 		}
 
 		[DebuggerStepThrough]
@@ -527,7 +542,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 			{
 				// The same reader object is yielded for every row, so a record is valid only until
 				// the next MoveNext. Copy its values out before advancing.
-				while (reader.Read())
+				while (reader != null && reader.Read())
 					yield return reader;
 			}
 			// Reached only when the loop runs to the end. It also prunes entries whose readers
@@ -543,7 +558,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 		{
 			EnsureNotDisposed();
 			var result = x.ExecuteScalar();
-			return result is DBNull ? (T)state : (T)result;
+			return result is DBNull || result == null ? (T)state : (T)result;
 		}
 
 		[DebuggerStepThrough]
@@ -581,10 +596,11 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 			{
 				// Named Parameter , Convert token from name to parameter string , 自定义参数名替换
 				var argsSource = args[0] as NamedObjectCollection;
+				argList = new object[argsSource.Count];
 				foreach (string key in argsSource.Keys)
 				{
 					var param = argsSource[key];
-					if (param is IEnumerable && !(param is string))
+					if (param is IEnumerable && !(param is string) && !(param is byte[]))
 					{
 						var valSplitByComma = new List<string>();
 						foreach (var dynVal in param as IEnumerable)
@@ -607,7 +623,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql
 			{
 				foreach (var item in args)
 				{
-					if (item is IEnumerable && !(item is string))
+					if (item is IEnumerable && !(item is string) && !(item is byte[]))
 					{
 						var valSplitByComma = new List<string>();
 						foreach (var dynVal in item as IEnumerable)

@@ -5,6 +5,7 @@ using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.SqlCE.Sql;
 using Dorleria.NetExam.Infrastructure.SqlCE.Sql.SqlCe;
 using Dorleria.Tests.Support;
+using Dorleria.Toolkit.Collections;
 using Xunit;
 using static Dorleria.Tests.Support.UserDatabase;
 
@@ -43,6 +44,38 @@ namespace Dorleria.Tests.Sql
                 {
                     Assert.Equal(3L, sql.Sql("SELECT COUNT(*) FROM Items", 0L));
                 }
+            }
+        }
+
+        [SqliteFact]
+        public void NamedAndBinaryArgumentsGoAsOneParameterEachAndNoRowReadsAsTheDefault()
+        {
+            using (var connection = Open("Data Source=" + Path.GetTempFileName()))
+            using (var sql = new SqlContext(connection, automaticRollback: true))
+            {
+                sql.SqlNonQuery("CREATE TABLE Items (Id INT, Data BLOB)");
+                var named = new NamedObjectCollection();
+                named["id"] = 1;
+                named["data"] = new byte[] { 1, 2, 3 };
+                sql.SqlNonQuery("INSERT INTO Items (Id, Data) VALUES ({0}, {1})", named);
+                Assert.Equal(1L, sql.Sql("SELECT COUNT(*) FROM Items WHERE Data = {0}", 0L, new byte[] { 1, 2, 3 }));
+                Assert.Equal(0, sql.Sql("SELECT Id FROM Items WHERE Id = {0}", 0, 2));
+            }
+        }
+
+        [SqliteFact]
+        public void AFailingQueryYieldsNoRowsAndAnUncommittedTransactionedContextIsRolledBack()
+        {
+            using (var connection = Open("Data Source=" + Path.GetTempFileName()))
+            {
+                Execute(connection, "CREATE TABLE Items (Id INT, Name NVARCHAR(20))");
+                using (var sql = new SqlContext(connection, transactioned: true))
+                {
+                    Assert.Empty(sql.GetRows<Item>("SELECT Id, Name FROM Missing"));
+                    sql.SqlNonQuery("INSERT INTO Items (Id, Name) VALUES (1, 'a')");
+                }
+
+                Assert.Equal(0L, Execute(connection, "SELECT COUNT(*) FROM Items"));
             }
         }
 

@@ -83,7 +83,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Sql.Wrappers.Engines
 		public bool IsAvailable { get; private set; }
 		public void Dispose()
 		{
-			((IDisposable)_engine).Dispose();
+			(_engine as IDisposable)?.Dispose();
 		}
 
 		#endregion
