@@ -120,19 +120,19 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
                     // Update Content DB
                     UpdateUserDbFrom(updateConnection);
                 }
-
-                // The content file is deleted only after UpdateUserDbFrom returns and its
-                // connection is closed.
-                RemoveUpdateSourceDb();
             }
             catch (Exception ex)
             {
                 _notificationService.Do(x => x.PushMessage(
                     LocalizableString.Create("DBUpdate.MsgBoxTitle", "Обновление базы данных"),
-                    LocalizableString.Create("DBUpdate.ContentFileNotDeleted", "Обновление контента не может быть установлено.\nОшибка: {0}.").SetFormatArguments(ex.Message)));
+                    LocalizableString.Create("DBUpdate.ContentNotInstalled", "Обновление контента не может быть установлено.\nОшибка: {0}.").SetFormatArguments(ex.Message)));
                 // The caller still sees the error after the user has been told.
                 throw;
             }
+
+            // The content file is deleted only after UpdateUserDbFrom returns and its connection
+            // is closed; a failure to delete it is reported by RemoveUpdateSourceDb alone.
+            RemoveUpdateSourceDb();
         }
 
         private void RemoveUpdateSourceDb()
@@ -200,7 +200,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
                             {
                                 _notificationService.Do(x => x.PushMessage(
                                     LocalizableString.Create("DBUpdate.MsgBoxTitle", "Обновление базы данных"),
-                                    LocalizableString.Create("DBUpdate.ContentUpdated", "Обновление не требуется.")));
+                                    LocalizableString.Create("DBUpdate.ContentUpToDate", "Обновление не требуется.")));
                             }
                         }
                         finally
@@ -220,7 +220,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
                     targetSqlContext.Rollback();
                     _notificationService.Do(x => x.PushMessage(
                         LocalizableString.Create("DBUpdate.MsgBoxTitle", "Обновление базы данных"),
-                        LocalizableString.Create("DBUpdate.ContentUpdated", "При обновлении билетов возникли проблемы. База данных возвращены в исходное состояние.")));
+                        LocalizableString.Create("DBUpdate.ContentUpdateFailed", "При обновлении билетов возникли проблемы. База данных возвращены в исходное состояние.")));
                 }
             }
         }

@@ -159,11 +159,11 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
             SqlNonQuery("INSERT INTO TicketCategories (id, name, ordinalNum, description) VALUES({0}, {1}, {2}, {3})",
                         false, transaction, dopog, "DOPOG", 100, "Опасные грузы");
 
-            // Pairs each category whose id is not one of the three fixed ones with every other
+            // Pairs each category whose id is not one of the three fixed ones with the fixed
             // category of the same name. An older "AB" row yields (its id, abCategory). The list
             // is read fully before the loop, because the loop rewrites these rows.
             var otherCategories = _sqlContext.Value.GetRows(() => new { SourceId = Guid.Empty, TargetId = Guid.Empty },
-                                                            @"select a.id SourceId, b.id TargetId from TicketCategories a, TicketCategories b WHERE a.name = b.name AND a.id <> b.id and a.id not in ({0})",
+                                                            @"select a.id SourceId, b.id TargetId from TicketCategories a, TicketCategories b WHERE a.name = b.name AND a.id <> b.id and a.id not in ({0}) and b.id in ({0})",
                                                             transaction, new [] { dopog, abCategory, cdCategory })
                                                  .ToList();
 
@@ -213,7 +213,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
         }
 
         /// <summary>
-        /// A NULL column value becomes the default passed to Sql; for example, a NULL
+        /// A NULL column value, or no row, becomes the default passed to Sql; for example, a NULL
         /// ContentVersion reads as "".
         /// </summary>
         [DebuggerStepThrough]
@@ -221,7 +221,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
         {
             var result = x.ExecuteScalar();
 
-            if (result is DBNull) return (TResult)state;
+            if (result is DBNull || result == null) return (TResult)state;
 
             return (TResult)result;
         }

@@ -29,7 +29,7 @@ namespace Dorleria.NetExam.Infrastructure.SqlCE.Migrations
             // Only properties with a non-null Configuration value become columns. Unconfigured
             // properties are left out of the result.
             var properties = from prop in entityType.Properties
-                             let config = prop.MetadataProperties["Configuration"].Return(p => p.Value)
+                             let config = prop.MetadataProperties.FirstOrDefault(p => p.Name == "Configuration").Return(p => p.Value)
                              where config != null
                              select (prop, config);
 
