@@ -72,12 +72,13 @@ namespace Dorleria.NetExam.Infrastructure.EF.Shared
         // Responsible for saving changes to database.
         public void SaveChanges() {
             try {
-                // Exceptions are written to the trace and not rethrown, so callers such as
-                // CommitTransaction go on as if the save succeeded.
+                // Exceptions are written to the trace and rethrown, so callers such as
+                // CommitTransaction stop and can roll back.
                 m_context.SaveChangesAsync().Wait();
             }
             catch (Exception ex) {
                 System.Diagnostics.Trace.WriteLine(ex.ToString());
+                throw;
             }
         }
 

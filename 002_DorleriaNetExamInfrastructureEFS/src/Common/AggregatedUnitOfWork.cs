@@ -80,6 +80,8 @@ namespace Dorleria.NetExam.Infrastructure.EF.Shared.Common
         /// </summary>
         public void Dispose()
         {
+            m_root.Dispose();
+            m_unitsOfWork.ForEach(x => x.Dispose());
         }
     }
 }

@@ -8,7 +8,7 @@ using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
 /// <summary>
 /// Экзаменационный билет
 /// </summary>
-public sealed class Ticket : IEntity, IEntity<Guid>
+public class Ticket : IEntity, IEntity<Guid>
 {
     public Guid Id { get; set; }
     public string Name { get; set; }
@@ -20,10 +20,10 @@ public sealed class Ticket : IEntity, IEntity<Guid>
     public Guid? InstructorsId { get; set; }
     public int? TestKind { get; set; }
     public bool IsArchive { get; set; }
-    public ICollection<Question> Questions { get; set; }
-    public ICollection<TestResult> TestResults { get; set; }
-    public Instructor Instructor { get; set; }
-    public TicketCategory TicketCategory { get; set; }
+    public virtual ICollection<Question> Questions { get; set; }
+    public virtual ICollection<TestResult> TestResults { get; set; }
+    public virtual Instructor Instructor { get; set; }
+    public virtual TicketCategory TicketCategory { get; set; }
 
     /// <summary>
     /// Questions and TestResults start as empty lists, so items can be added to a new ticket

@@ -96,6 +96,21 @@ namespace Dorleria.Tests.Migrations
                 "SELECT COUNT(*) FROM Groups g JOIN TicketCategories t ON t.id = g.TicketCategories_id WHERE g.id = @p0 AND t.name = 'AB'", group));
         }
 
+        [SqliteFact]
+        public void VersionOfADatabaseLockedByAnotherConnectionIsNotReadAsNought()
+        {
+            var connectionString = CreateFresh();
+            using (var connection = Open(connectionString))
+            {
+                Execute(connection, "INSERT INTO DBVERSION (DbVersion, ContentVersion, UpdateTime) VALUES (5, '00000001', @p0)", DateTime.Now);
+                Execute(connection, "BEGIN EXCLUSIVE");
+                using (var unitOfWork = new UnitOfWork(connectionString + ";Default Timeout=1"))
+                {
+                    Assert.ThrowsAny<Exception>(() => Start(unitOfWork, new Notifications()).DatabaseVersion);
+                }
+            }
+        }
+
         /// <summary>
         /// On SQLite the update stops at its first T-SQL statement (convert), before the bulk copy
         /// that works only into a SQL CE connection: the user database is restored, the user told,

@@ -169,6 +169,43 @@ namespace Dorleria.Tests.UserDatabase
         }
 
         [SqliteFact]
+        public void TicketLoadedWithoutIncludesReadsItsQuestionsAndInstructor()
+        {
+            Seed seed;
+            using (var data = new DataLayer())
+            {
+                seed = new Seed(data, withResult: false);
+            }
+
+            using (var data = new DataLayer())
+            {
+                var ticket = data.Tickets.Get(seed.Ticket.Id);
+                Assert.Equal(seed.Question.Id, ticket.Questions.Single().Id);
+                Assert.Equal(seed.Instructor.Nick, ticket.Instructor.Nick);
+            }
+        }
+
+        [SqliteFact]
+        public void QuestionDeletedWithoutSavingKeepsItsAnswersUntilTheCommit()
+        {
+            Seed seed;
+            using (var data = new DataLayer())
+            {
+                seed = new Seed(data, withResult: false);
+            }
+
+            using (var data = new DataLayer())
+            {
+                data.Questions.Delete(data.Questions.Get(seed.Question.Id), false);
+            }
+
+            using (var data = new DataLayer())
+            {
+                Assert.Equal(2, data.Answers.Count(x => x.QuestionId == seed.Question.Id));
+            }
+        }
+
+        [SqliteFact]
         public void ImageIsFoundByNameOrThroughItsMapping()
         {
             var name = Unique("new") + ".png";

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.SQLite;
 using System.IO;
+using Dorleria.NetExam.Infrastructure.EF.Shared.Common;
 using Dorleria.NetExam.Infrastructure.EF.Shared.Entities;
 using Dorleria.NetExam.Infrastructure.Sqlite;
 using Dorleria.Tests.Support;
@@ -85,6 +86,42 @@ namespace Dorleria.Tests.UserDatabase
                 Assert.False(data.Instructors.Exists(dropped.Id));
                 Assert.True(data.Instructors.Exists(kept.Id));
             }
+        }
+
+        [SqliteFact]
+        public void SaveThatBreaksTheKeyFails()
+        {
+            var instructor = new Instructor { Id = Guid.NewGuid(), Nick = "twice" };
+            using (var data = new DataLayer())
+            {
+                data.Instructors.Insert(instructor);
+            }
+
+            using (var data = new DataLayer())
+            {
+                Assert.ThrowsAny<Exception>(() => data.Instructors.Insert(new Instructor { Id = instructor.Id, Nick = "twice" }));
+            }
+        }
+
+        [Fact]
+        public void DisposingJoinedUnitsOfWorkDisposesEachOfThem()
+        {
+            var root = new DisposedUnitOfWork();
+            var other = new DisposedUnitOfWork();
+            root.Join(other).Dispose();
+
+            Assert.True(root.Disposed);
+            Assert.True(other.Disposed);
+        }
+
+        private sealed class DisposedUnitOfWork : IUnitOfWork
+        {
+            public bool Disposed { get; private set; }
+            public IDatabase Database => null;
+            public void CommitTransaction() { }
+            public void StartTransaction() { }
+            public void RollbackTransaction() { }
+            public void Dispose() => Disposed = true;
         }
 
         [SqliteFact]

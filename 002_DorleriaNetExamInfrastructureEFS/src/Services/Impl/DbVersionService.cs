@@ -51,11 +51,11 @@ namespace Dorleria.NetExam.Infrastructure.EF.Shared.Services.Impl
                 var lastVersion = SelectAll().Where(x => x.UpdateTime != null).OrderByDescending(x => x.UpdateTime).First();
                 return Tuple.Create(lastVersion.Version, lastVersion.ContentVersion);
             }
-            catch
+            catch (InvalidOperationException)
             {
-                // Any failure, including an empty table or a missing table, is reported as version
-                // 0 with content "00000000", which makes both update methods treat the database as
-                // outdated.
+                // An empty table is reported as version 0 with content "00000000", which makes
+                // both update methods treat the database as outdated; other failures, such as a
+                // locked database, are thrown.
                 return Tuple.Create(0, "00000000");
             }
         }

@@ -56,7 +56,7 @@ namespace Dorleria.NetExam.Infrastructure.EF.Shared.Services.Impl
             {
                 // Each answer goes through its own service so that any delete rules kept there
                 // also apply here.
-                m_answerService.Value.Delete(answer);
+                m_answerService.Value.Delete(answer, saveAutomatically);
             }
 
             // The question is deleted only after its answers, so that no answer is left pointing
